@@ -1,0 +1,44 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace LanraTec.Data.Api.Entities.ReferenceData
+{
+    /// <summary>
+    /// Severity lookup with optional mapped codes.
+    /// </summary>
+    [Table("Ref.AllergySeverity")]
+    public class AllergySeverity
+    {
+        public int ID { get; set; }
+
+        /// <summary>
+        /// Required, at most 30 characters.
+        /// </summary>
+        [Required]
+        [StringLength(30)]
+        public string Severity { get; set; }
+
+        public int? MDSeverity { get; set; }
+
+        public int? BPSeverity { get; set; }
+
+        [Required]
+        [StringLength(200)]
+        public string CreatedBy { get; set; }
+
+        /// <summary>
+        /// Date column; the time of day is not kept.
+        /// </summary>
+        [Column(TypeName = "date")]
+        public DateTime CreatedDate { get; set; }
+
+        [StringLength(200)]
+        public string UpdatedBy { get; set; }
+
+        [Column(TypeName = "date")]
+        public DateTime? UpdatedDate { get; set; }
+
+        public bool? IsDeleted { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+namespace LanraTec.Data.Api.Entities {
+  using System;
+  using System.ComponentModel;
+  using System.ComponentModel.DataAnnotations;
+  using System.ComponentModel.DataAnnotations.Schema;
+  using LanraTec.Data.Attributes;
+
+  /// <summary>
+  /// Adds the frequency settings. Its ReportTypeID hides the base property, so code that reads
+  /// through a Report reference gets the base value.
+  /// </summary>
+  public class ReportConfiguration : Report {
+    [DisplayName("Frequency"), Required, Unicode(false)]
+    public string Frequency { get; set; }
+
+    [DisplayName("Frequency Id"), Required]
+    public int ReportFrequencyID { get; set; }
+
+    [DisplayName("Type Id"), Required]
+    public int ReportTypeID { get; set; }
+  }
+}

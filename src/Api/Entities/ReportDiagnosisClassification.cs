@@ -1,0 +1,19 @@
+namespace LanraTec.Data.Api.Entities {
+  using LanraTec.Data.Attributes;
+  using System.ComponentModel;
+  using System.ComponentModel.DataAnnotations;
+  using System.ComponentModel.DataAnnotations.Schema;
+
+  /// <summary>
+  /// Diagnosis classification lookup, soft-deleted through a nullable IsDeleted flag.
+  /// </summary>
+  public class ReportDiagnosisClassification {
+    [DisplayName("Report Diagnosis Classification Id"), Key, Required]
+    public int GCPHNID { get; set; }
+
+    [DisplayName("Classification"), Required, Unicode(false)]
+    public string Classification { get; set; }
+
+    public bool? IsDeleted { get; set; }
+  }
+}
