@@ -8,7 +8,7 @@ namespace LanraTec.Data.Api
     using System.Data.SqlClient;
     using System.Linq;
 
-    using AutoMapper;
+    using global::AutoMapper;
 
     using Entities;
     using Entities.ReferenceData;
@@ -18,6 +18,7 @@ namespace LanraTec.Data.Api
     using LanraTec.Models.Api;
 
     using Model = LanraTec.Data.Api.Entities.ReferenceData.Model;
+    using AlertPathology = LanraTec.Data.Api.Entities.AlertPathology;
     #endregion
 
     /// <summary>

@@ -423,7 +423,7 @@ namespace LanraTec.Data.Api
                         UpdatedBy = item.UpdatedBy,
                         UpdatedDate = item.UpdatedDate,
                         IsDeleted = item.IsDeleted,
-                        TemplateKeywords = AutoMapper.Mapper.Map<List<TemplateKeywordModel>>(template.Where(x => x.TemplateID == item.ID).Select(x => x).ToList())
+                        TemplateKeywords = global::AutoMapper.Mapper.Map<List<TemplateKeywordModel>>(template.Where(x => x.TemplateID == item.ID).Select(x => x).ToList())
                     });
                 }
 

@@ -62,7 +62,7 @@ namespace LanraTec.Data.Api
                            UpdatedBy = item.UpdatedBy,
                            UpdatedDate = item.UpdatedDate,
                            IsDeleted = item.IsDeleted,
-                           TemplateKeywords = AutoMapper.Mapper.Map<List<TemplateKeywordModel>>(templateKeywords)
+                           TemplateKeywords = global::AutoMapper.Mapper.Map<List<TemplateKeywordModel>>(templateKeywords)
                        };
 
             }
@@ -208,7 +208,7 @@ namespace LanraTec.Data.Api
                         Title = x.Title
                     } ).ToList();
 
-                return AutoMapper.Mapper.Map<List<TemplateTitleModel>>(list);
+                return global::AutoMapper.Mapper.Map<List<TemplateTitleModel>>(list);
             }
         }
 
@@ -227,7 +227,7 @@ namespace LanraTec.Data.Api
                         Description = x.Description
                     }).ToList();
 
-                return AutoMapper.Mapper.Map<List<TemplateTypeModel>>(list);
+                return global::AutoMapper.Mapper.Map<List<TemplateTypeModel>>(list);
             }
         }
 
@@ -331,7 +331,7 @@ namespace LanraTec.Data.Api
                     .Where(x => x.Type.Contains(search))
                     .Select(x => x).ToList();
 
-                return AutoMapper.Mapper.Map<List<TemplateTypeModel>>(list);
+                return global::AutoMapper.Mapper.Map<List<TemplateTypeModel>>(list);
             }
         }
 
@@ -359,7 +359,7 @@ namespace LanraTec.Data.Api
                 ).First();
 
                 return
-                    AutoMapper.Mapper.Map<TemplateTypeModel>(item);
+                    global::AutoMapper.Mapper.Map<TemplateTypeModel>(item);
 
             }
 

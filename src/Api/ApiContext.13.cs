@@ -5,7 +5,6 @@ using System.Data.Entity;
 using LanraTec.Data.PracticeSoftware;
 using LanraTec.Data.Api.Entities.ReferenceData;
 using LanraTec.Models.Api;
-using LanraTec.Models.Enums;
 
 using AutoMapper;
 

@@ -71,8 +71,8 @@ namespace LanraTec.Data.Api
                         UpdatedBy = item.UpdatedBy,
                         UpdatedDate = item.UpdatedDate,
                         IsDeleted = item.IsDeleted,
-                        HealthMeasureICPCCodes = AutoMapper.Mapper.Map<List<Models.Api.HealthMeasureICPCModel>>(hmICPCs.Where(x => x.HealthMeasureID == item.ID).Select(x => x).ToList()),
-                        HealthMeasureTermsToIgnore = AutoMapper.Mapper.Map<List<Models.Api.HealthMeasureTermsToIgnoreModel>>(loincsToIgnore.Where(x => x.HealthMeasureID == item.ID).Select(x => x).ToList())
+                        HealthMeasureICPCCodes = global::AutoMapper.Mapper.Map<List<Models.Api.HealthMeasureICPCModel>>(hmICPCs.Where(x => x.HealthMeasureID == item.ID).Select(x => x).ToList()),
+                        HealthMeasureTermsToIgnore = global::AutoMapper.Mapper.Map<List<Models.Api.HealthMeasureTermsToIgnoreModel>>(loincsToIgnore.Where(x => x.HealthMeasureID == item.ID).Select(x => x).ToList())
                     });
                 }
 

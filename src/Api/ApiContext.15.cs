@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.Data;
 using LanraTec.Models.Enumerations;
-using LanraTec.Models.MarketingSite;
 using AutoMapper;
 using System.Data.Common;
 using System.Data.Entity.Infrastructure;

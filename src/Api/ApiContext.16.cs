@@ -171,7 +171,7 @@ namespace LanraTec.Data.Api
                 new SqlParameter("PracticeID", practiceID)
                 ).ToList();
 
-            return AutoMapper.Mapper.Map<List<MedicationSafetyIssuesNotificationMessageModel>>(results);
+            return global::AutoMapper.Mapper.Map<List<MedicationSafetyIssuesNotificationMessageModel>>(results);
         }
 
         /// <summary>

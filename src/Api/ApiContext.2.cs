@@ -8,6 +8,7 @@ using LanraTec.Data.Api.Entities;
 using LanraTec.Data.Api.Entities.ReferenceData;
 using LanraTec.Models.Enumerations;
 using LanraTec.Models.Api;
+using Config = LanraTec.Data.Api.Entities.Config;
 
 namespace LanraTec.Data.Api
 {

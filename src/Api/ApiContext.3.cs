@@ -14,10 +14,8 @@ namespace LanraTec.Data.Api
     using Microsoft.WindowsAzure.Storage.Queue;
     using Microsoft.WindowsAzure.Storage.Blob;
     using Microsoft.WindowsAzure.Storage.File;
-    using Configuration;
     using LanraTec.Data.Api.Entities;
     using LanraTec.Models.Api;
-    using LanraTec.Data.Configuration;
     using LanraTec.Data.PracticeSoftware;
 
     public sealed partial class ApiContext : BaseDbContext

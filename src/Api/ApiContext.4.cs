@@ -9,7 +9,7 @@ using System.Web;
  using System.Net;
 namespace LanraTec.Data.Api
 {
-    public sealed class ApiContext: BaseDbContext  
+    public sealed partial class ApiContext: BaseDbContext  
     {
         /// <summary>
         /// Returns one ReportModel per matching report, deleted ones included, each with only its
@@ -79,7 +79,7 @@ namespace LanraTec.Data.Api
                         UpdatedBy = item.UpdatedBy,
                         UpdatedDate = item.UpdatedDate,
                         IsDeleted = item.IsDeleted,
-                        ReportKeywords = AutoMapper.Mapper.Map<List<ReportKeywordModel>>(reportKeywords.Where(x => x.ReportID == item.ID).Select(x=>x).ToList())
+                        ReportKeywords = global::AutoMapper.Mapper.Map<List<ReportKeywordModel>>(reportKeywords.Where(x => x.ReportID == item.ID).Select(x=>x).ToList())
                     });
                 }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using AutoMapper;
 using LanraTec.Data.PracticeSoftware;
 using LanraTec.Models.Api;
-using LanraTec.Models.AppointmentCalendar;
 
 namespace LanraTec.Data.Api
 {

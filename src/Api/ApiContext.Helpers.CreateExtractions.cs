@@ -6,7 +6,6 @@ using LanraTec.Models.Enumerations;
 using System.Linq;
 using AutoMapper;
 using LanraTec.Data.PracticeSoftware;
-using LanraTec.Data.ExtensionMethods;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Queue;
 using Microsoft.Azure;

@@ -1,6 +1,5 @@
 using AutoMapper;
 using LanraTec.Data.Api.Entities.ReferenceData;
-using LanraTec.Data.Helpers;
 using LanraTec.Models.Api;
 using System;
 using System.Collections.Generic;

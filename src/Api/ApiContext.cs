@@ -1,7 +1,7 @@
 namespace LanraTec.Data.Api
 {
     using Attributes;
-    using AutoMapper;
+    using global::AutoMapper;
     using Entities;
     using Models.Api;
     using PracticeSoftware;
@@ -15,7 +15,7 @@ namespace LanraTec.Data.Api
     using System.Linq;
     using System.Reflection;
 
-	public sealed class ApiContext : BaseDbContext 
+	public sealed partial class ApiContext : BaseDbContext 
 	{
         public ACGTrigger GetACGTrigger()
         {

@@ -7,6 +7,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using AlertRule = LanraTec.Data.Api.Entities.AlertRule;
+using AlertMedication = LanraTec.Data.Api.Entities.AlertMedication;
+using AlertMedicationRuleFilter = LanraTec.Data.Api.Entities.AlertMedicationRuleFilter;
+using AlertPathology = LanraTec.Data.Api.Entities.AlertPathology;
+using Config = LanraTec.Data.Api.Entities.Config;
+using Report = LanraTec.Data.Api.Entities.Report;
+using ReportMedication = LanraTec.Data.Api.Entities.ReportMedication;
+using ReportPathology = LanraTec.Data.Api.Entities.ReportPathology;
+using ReportPriority = LanraTec.Data.Api.Entities.ReportPriority;
+using Template = LanraTec.Data.Api.Entities.Template;
+using ExtractionTable = LanraTec.Models.Enumerations.ExtractionTable;
 
 namespace LanraTec.Data.Api {
     public class ApiProfile : Profile {
@@ -184,7 +195,7 @@ namespace LanraTec.Data.Api {
             CreateMap<RuleFilter, RuleFilterModel>().ForMember(dest => dest.Id, opt => opt.MapFrom(source => source.ID));
             CreateMap<RuleDataType, RuleDataTypeModel>().ForMember(dest => dest.Id, opt => opt.MapFrom(source => source.GCPHNID));
 
-            CreateMap<PracticeSoftware, PracticeSoftwareModel>().ForMember(dest => dest.ID, opt => opt.MapFrom(source => source.ID));
+            CreateMap<Entities.PracticeSoftware, PracticeSoftwareModel>().ForMember(dest => dest.ID, opt => opt.MapFrom(source => source.ID));
             CreateMap<PracticeGroup, PracticeGroupModel>().ForMember(dest => dest.ID, opt => opt.MapFrom(source => source.ID));
             // The rule filter text is converted with ToString before it is assigned to the model.
             CreateMap<AlertMedication, AlertMedicationModel>().ForMember(dest => dest.Id, opt => opt.MapFrom(source => source.GCPHNID))

@@ -8,7 +8,7 @@ namespace LanraTec.Data.BestPractice
     using System.Threading;
     using System.Threading.Tasks;
 
-    using AutoMapper;
+    using global::AutoMapper;
 
     using LanraTec.Data.Api.Entities;
     using LanraTec.Data.BestPractice.Entities;

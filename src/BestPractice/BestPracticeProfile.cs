@@ -36,7 +36,7 @@ namespace LanraTec.Data.BestPractice
                 .ForMember(dest => dest.BPStatusCode, opt => opt.MapFrom(source => source.PatientStatus))
                 .ForMember(dest => dest.MDStatusCode, opt => opt.Ignore())
                 .ForMember(dest => dest.FirstNames, opt => opt.MapFrom(source => source.FirstName.Trim()))
-                .ForMember(dest => dest.Gender, opt => opt.ResolveUsing<BestPracticeGenderResolver>())
+                .ForMember(dest => dest.Gender, opt => opt.MapFrom<BestPracticeGenderResolver>())
                 .ForMember(dest => dest.HomePhone, opt => opt.MapFrom(source => source.HomePhone))
                 .ForMember(dest => dest.Id, opt => opt.MapFrom(source => source.InternalID))
                 .ForMember(dest => dest.EID, opt => opt.Ignore())

@@ -3,6 +3,7 @@ namespace LanraTec.Data.MedicalDirector
     using System;
     using System.Collections.Generic;
     using System.Data.Entity;
+    using System.Data.Entity.Infrastructure;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
@@ -13,7 +14,7 @@ namespace LanraTec.Data.MedicalDirector
     using LanraTec.Models.Data;
     using LanraTec.Models.Enumerations;
     using LanraTec.Models.Reference;
-    using AutoMapper;
+    using global::AutoMapper;
     using ExtractedRowDetail = LanraTec.Data.Api.Entities.ExtractedRowDetail;
 
     /// <summary>

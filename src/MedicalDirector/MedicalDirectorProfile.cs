@@ -33,7 +33,7 @@ namespace LanraTec.Data.MedicalDirector
                 .ForMember(dest => dest.MDStatusCode, opt => opt.MapFrom(source => source.STATUS_CODE))
                 .ForMember(dest => dest.BPStatusCode, opt => opt.Ignore())
                 .ForMember(dest => dest.FirstNames, opt => opt.MapFrom(source => source.FIRST_NAME.Trim()))
-                .ForMember(dest => dest.Gender, opt => opt.ResolveUsing<MedicalDirectorGenderResolver>())
+                .ForMember(dest => dest.Gender, opt => opt.MapFrom<MedicalDirectorGenderResolver>())
                 .ForMember(dest => dest.HomePhone, opt => opt.MapFrom(source => source.PHONE_HOME))
                 .ForMember(dest => dest.Id, opt => opt.MapFrom(source => source.PATIENT_ID))
                 .ForMember(dest => dest.EID, opt => opt.Ignore())

@@ -6,7 +6,6 @@ using System.Data.Entity;
 using System.Linq;
 using LanraTec.Data;
 using LanraTec.Data.Attributes;
-using LanraTec.Data.Infrastructure;
 using AutoMapper;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
