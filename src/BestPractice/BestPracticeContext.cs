@@ -958,9 +958,8 @@ namespace LanraTec.Data.BestPractice
 
             switch (extractionTable)
             {
-                // The PathologyResult table reads pathology requests by ReportID. TestResult,
-                // further down, reads PathologyResults.
-                case ExtractionTable.PathologyResult:
+                // Pathology requests are keyed by ReportID.
+                case ExtractionTable.PathologyRequest:
                     Ret = PathologyRequests
                         .Where(x => x.ReportID <= lastID && x.Created > _dateFilter && inactivePatients.Contains(x.InternalID) && !(optedOutPatients.Contains(x.InternalID)))
                         .Select(x => x.ReportID)
@@ -1015,8 +1014,7 @@ namespace LanraTec.Data.BestPractice
                     .Select(x => x.ServiceID)
                     .ToList();
                     break;
-                // Prescription reads Medications. RepeatPrescription, below, reads Prescriptions.
-                case ExtractionTable.Prescription:
+                case ExtractionTable.Medication:
                     Ret = Medications
                         .Where(x => x.RecordID <= lastID && x.Created > _dateFilter && inactivePatients.Contains(x.InternalID) && !(optedOutPatients.Contains(x.InternalID)))
                     .Select(x => x.RecordID)
@@ -1028,7 +1026,7 @@ namespace LanraTec.Data.BestPractice
                     .Select(x => x.RecordID)
                     .ToList();
                     break;
-                case ExtractionTable.TestResult:
+                case ExtractionTable.PathologyResult:
                     Ret = PathologyResults
                         .Where(x => x.RecordID <= lastID && x.Created > _dateFilter && inactivePatients.Contains(x.PathologyRequest.InternalID) && !(optedOutPatients.Contains(x.PathologyRequest.InternalID)))
                     .Select(x => x.RecordID)
@@ -1048,7 +1046,7 @@ namespace LanraTec.Data.BestPractice
                     .Select(x => x.PregnancyID)
                     .ToList();
                     break;
-                case ExtractionTable.RepeatPrescription:
+                case ExtractionTable.Prescription:
                     Ret = Prescriptions
                         .Where(x => x.RecordID <= lastID && x.Created > _dateFilter && inactivePatients.Contains(x.InternalID) && !(optedOutPatients.Contains(x.InternalID)))
                     .Select(x => x.RecordID)

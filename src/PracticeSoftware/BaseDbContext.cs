@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Reflection;
 using LanraTec.Data.Attributes;
+using LanraTec.Models.Api;
 using LanraTec.Models.Data;
 using LanraTec.Models.Extraction;
 using LanraTec.Models.Enumerations;
@@ -199,7 +200,7 @@ namespace LanraTec.Data.PracticeSoftware
                     break;
 
                 case ExtractionTable.MbsBilled:
-                    var mbsBilled = Database.SqlQuery<ExtractMbsBilledModel>(sql).ToList();
+                    var mbsBilled = Database.SqlQuery<ExtractMBSBilledRecordModel>(sql).ToList();
                     materialisedResults.AddRange(mbsBilled);
                     break;
 
@@ -229,12 +230,12 @@ namespace LanraTec.Data.PracticeSoftware
                     break;
 
                 case ExtractionTable.Lifestyle:
-                    var lifestyles = Database.SqlQuery<ExtractLifestyleModel>(sql).ToList();
+                    var lifestyles = Database.SqlQuery<ExtractPatientLifestyleModel>(sql).ToList();
                     materialisedResults.AddRange(lifestyles);
                     break;
 
                 case ExtractionTable.Visit:
-                    var visits = Database.SqlQuery<ExtractVisitModel>(sql).ToList();
+                    var visits = Database.SqlQuery<ExtractPatientVisitModel>(sql).ToList();
                     materialisedResults.AddRange(visits);
                     break;
 

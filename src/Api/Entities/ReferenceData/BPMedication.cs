@@ -1,0 +1,23 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace LanraTec.Data.Api.Entities.ReferenceData
+{
+    /// <summary>
+    /// Best Practice medication description.
+    /// </summary>
+    [Table("Ref.BPMedication")]
+    public class BPMedication
+    {
+        public int ID { get; set; }
+
+        public string Description { get; set; }
+
+        [Required]
+        [StringLength(255)]
+        public string CreatedBy { get; set; }
+
+        [StringLength(255)]
+        public string UpdatedBy { get; set; }
+    }
+}

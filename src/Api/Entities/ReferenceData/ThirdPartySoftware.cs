@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace LanraTec.Data.Api.Entities.ReferenceData
+{
+    /// <summary>
+    /// Third-party software package used by components.
+    /// </summary>
+    [Table("Ref.ThirdPartySoftware")]
+    public class ThirdPartySoftware
+    {
+        /// <summary>
+        /// Collections start empty so children can be added without a null check.
+        /// </summary>
+        public ThirdPartySoftware()
+        {
+            ComponentThirdPartySoftwares = new HashSet<ComponentThirdPartySoftware>();
+        }
+
+        public int ID { get; set; }
+
+        public string Name { get; set; }
+
+        [Required]
+        [StringLength(255)]
+        public string CreatedBy { get; set; }
+
+        public virtual ICollection<ComponentThirdPartySoftware> ComponentThirdPartySoftwares { get; set; }
+    }
+}
