@@ -49,7 +49,7 @@ namespace LanraTec.Data.Api
                         UpdatedDate = x.UpdatedDate,
                         IsDeleted = x.IsDeleted,
                         ICPCCode = (x != null) ? x.ICPCCode.ICPC : "",
-                        Description = (x != null) ? x.ICPCCode.Description : ""
+                        ICPCDescription = (x != null) ? x.ICPCCode.Description : ""
                     }).ToList();
 
                 var loincsToIgnore = model.HealthMeasureTermsToIgnores.Where(x => healthMeasureIDs.Contains(x.HealthMeasureID) && (!x.IsDeleted.HasValue || !x.IsDeleted.Value)).ToList();

@@ -1,0 +1,11 @@
+namespace LanraTec.Models.Api
+{
+    using System;
+
+    /// <summary>
+    /// The audit details of a PHN, as the procedure returns them.
+    /// </summary>
+    public class PHNDetailModel
+    {
+    }
+}

@@ -1,0 +1,243 @@
+namespace LanraTec.Data.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Data.SqlClient;
+    using System.Linq;
+    using LanraTec.Data.Api;
+    using LanraTec.Models.Api;
+    using Xunit;
+    using Entities = LanraTec.Data.Api.Entities;
+
+    /// <summary>
+    /// Job 16: reference-data admin for reports (definitions and keywords, types, priorities, groups,
+    /// criteria and their classifications).
+    /// </summary>
+    public class ReportAdminTests
+    {
+        public ReportAdminTests()
+        {
+            TestDb.RegisterMaps();
+        }
+
+        [Fact]
+        public void ReportIsCreatedListedReadUpdatedAndToggled()
+        {
+            using (var api = new ApiContext())
+            {
+                int typeId = NewReportType(api);
+                string title = "Report " + TestDb.Unique();
+                api.CreateReport(new ReportModel
+                {
+                    Title = title,
+                    Description = "Checks & balances",
+                    ReportText = "<p>Text</p>",
+                    Colour = "#112233",
+                    ReportTypeID = typeId,
+                    ReportPriorityID = 1,
+                    ReportGroupID = 1,
+                    ReportKeywords = new List<ReportKeywordModel>()
+                }, "tester");
+
+                var listed = Assert.Single(api.GetReports(title));
+                Assert.Equal("Checks & balances", listed.Description);
+                Assert.Equal("High", listed.Priority);
+                Assert.Equal("Clinical", listed.Group);
+
+                var read = api.GetReport(listed.ID);
+                Assert.Equal(title, read.Title);
+                Assert.Equal("<p>Text</p>", read.ReportText);
+                Assert.Equal(typeId, read.ReportTypeID);
+                Assert.Contains(api.GetReportNames(), n => n.GCPHNID == listed.ID);
+
+                read.Title = title + " v2";
+                read.ReportPriorityID = 2;
+                api.UpdateReport(read, "tester");
+                var updated = api.GetReport(listed.ID);
+                Assert.Equal(title + " v2", updated.Title);
+                Assert.Equal("Medium", updated.Priority);
+                Assert.Equal("PSAPI", updated.UpdatedBy);
+
+                api.ToggleReportDeleteStatus(listed.ID, true);
+                Assert.True(api.GetReport(listed.ID).IsDeleted);
+                Assert.DoesNotContain(api.GetReportNames(), n => n.GCPHNID == listed.ID);
+            }
+        }
+
+        [Fact]
+        public void ReportTypeIsCreatedListedReadUpdatedAndToggled()
+        {
+            using (var api = new ApiContext())
+            {
+                string type = "Type " + TestDb.Unique();
+                api.CreateReportType(new ReportTypeModel { Type = type }, "tester");
+
+                var listed = Assert.Single(api.GetReportTypes(type));
+                var read = api.GetReportType(listed.ID);
+                Assert.Equal(type, read.Type);
+                Assert.Equal("PSAPI", read.CreatedBy);
+
+                api.UpdateReportType(new ReportTypeModel { ID = listed.ID, Type = type + " v2" }, "tester");
+                Assert.Equal(type + " v2", api.GetReportType(listed.ID).Type);
+                Assert.Contains(api.GetReportTypeNames(), n => n.ID == listed.ID && n.Type == type + " v2");
+
+                api.ToggleReportTypeDeleteStatus(listed.ID, true);
+                Assert.True(api.GetReportType(listed.ID).IsDeleted);
+                Assert.DoesNotContain(api.GetReportTypeNames(), n => n.ID == listed.ID);
+
+                api.ToggleReportTypeDeleteStatus(listed.ID, false);
+                Assert.Contains(api.GetReportTypeNames(), n => n.ID == listed.ID);
+            }
+        }
+
+        [Fact]
+        public void ReportCriterionIsCreatedListedReadUpdatedAndToggled()
+        {
+            using (var api = new ApiContext())
+            {
+                int reportId = NewReport(api);
+                string classification = "Immunisation class " + TestDb.Unique();
+                api.CreateReportImmunisationClassification(new ReportImmunisationClassificationModel { Classification = classification });
+                int classId = Assert.Single(api.GetReportImmunisationClassification(classification)).GCPHNID;
+                string typeName = "Vaccine " + TestDb.Unique();
+
+                api.CreateReportImmunisation(new ReportImmunisationModel { ReportID = reportId, ImmunisationClassificationID = classId, TypeName = typeName });
+
+                var listed = Assert.Single(api.GetReportImmunisation(typeName));
+                Assert.Equal(reportId, listed.ReportID);
+                Assert.Equal(classification, listed.Classification);
+                var read = api.GetReportImmunisation(listed.GCPHNID);
+                Assert.Equal(typeName, read.TypeName);
+
+                api.UpdateReportImmunisation(new ReportImmunisationModel { Id = listed.GCPHNID, ReportID = reportId, ImmunisationClassificationID = classId, TypeName = typeName + " v2" });
+                Assert.Equal(typeName + " v2", api.GetReportImmunisation(listed.GCPHNID).TypeName);
+
+                api.ToggleReportImmunisationDeleteStatus(listed.GCPHNID, true);
+                Assert.True(api.GetReportImmunisation(listed.GCPHNID).IsDeleted);
+            }
+        }
+
+        [Fact]
+        public void ReportClassificationIsCreatedListedReadUpdatedAndToggled()
+        {
+            using (var api = new ApiContext())
+            {
+                string classification = "Drug class " + TestDb.Unique();
+                api.CreateReportDrugClassification(new ReportDrugClassificationModel { Classification = classification });
+
+                var listed = Assert.Single(api.GetReportDrugClassification(classification));
+                Entities.ReportDrugClassification read = api.GetReportDrugClassification(listed.GCPHNID);
+                Assert.Equal(classification, read.Classification);
+                Assert.Contains(api.GetReportDrugClassifications(), c => c.GCPHNID == listed.GCPHNID);
+
+                api.UpdateReportDrugClassification(new ReportDrugClassificationModel { Id = listed.GCPHNID, Classification = classification + " v2" });
+                Assert.Equal(classification + " v2", ((Entities.ReportDrugClassification)api.GetReportDrugClassification(listed.GCPHNID)).Classification);
+
+                api.ToggleReportDrugClassificationDeleteStatus(listed.GCPHNID, true);
+                Assert.True(((Entities.ReportDrugClassification)api.GetReportDrugClassification(listed.GCPHNID)).IsDeleted);
+                // Both names of the dropdown list leave out a deleted classification.
+                Assert.DoesNotContain(api.GetReportDrugClassifications(), c => c.GCPHNID == listed.GCPHNID);
+                Assert.DoesNotContain(api.GetReportMedicationClassifications(), c => c.GCPHNID == listed.GCPHNID);
+            }
+        }
+
+        [Fact]
+        public void UpdateReportAddsNewKeywordsAndDropsThoseMarkedDeleted()
+        {
+            using (var api = new ApiContext())
+            {
+                int first = NewKeyword(api);
+                int second = NewKeyword(api);
+                string title = "Keyword report " + TestDb.Unique();
+                api.CreateReport(new ReportModel
+                {
+                    Title = title,
+                    ReportTypeID = NewReportType(api),
+                    ReportPriorityID = 1,
+                    ReportGroupID = 1,
+                    ReportKeywords = new List<ReportKeywordModel> { new ReportKeywordModel { ID = -1, KeywordID = first } }
+                }, "tester");
+                var report = Assert.Single(api.GetReports(title));
+                var kept = Assert.Single(report.ReportKeywords);
+                Assert.Equal(first, kept.KeywordID);
+
+                kept.IsDeleted = true;
+                report.ReportKeywords.Add(new ReportKeywordModel { ID = -1, ReportID = report.ID, KeywordID = second });
+                api.UpdateReport(report, "tester");
+
+                Assert.Equal(new[] { second }, api.GetReport(report.ID).ReportKeywords.Select(k => k.KeywordID));
+            }
+        }
+
+        [Fact]
+        public void ReadsWithoutAnIdAreRefused()
+        {
+            using (var api = new ApiContext())
+            {
+                Assert.Equal("id", Assert.Throws<ArgumentOutOfRangeException>(() => api.GetReport(0)).ParamName);
+                Assert.Equal("id", Assert.Throws<ArgumentOutOfRangeException>(() => api.GetReportType(0)).ParamName);
+                Assert.Equal("id", Assert.Throws<ArgumentOutOfRangeException>(() => api.GetReportImmunisation(0)).ParamName);
+                Assert.Equal("id", Assert.Throws<ArgumentOutOfRangeException>(() => api.GetReportDiagnosisClassification(-1)).ParamName);
+            }
+        }
+
+        [Fact]
+        public void ReadingAReportThatDoesNotExistThrows()
+        {
+            using (var api = new ApiContext())
+            {
+                Assert.Throws<InvalidOperationException>(() => api.GetReport(int.MaxValue));
+            }
+        }
+
+        [Fact]
+        public void UpdatingAClassificationWithoutAnIdIsRefused()
+        {
+            using (var api = new ApiContext())
+            {
+                string classification = "Diagnosis class " + TestDb.Unique();
+                api.CreateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = classification });
+
+                Assert.Throws<SqlException>(() => api.UpdateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = classification + " v2" }));
+                Assert.Single(api.GetReportDiagnosisClassification(classification));
+            }
+        }
+
+        [Fact]
+        public void ClassificationSearchMatchesAsLikeIgnoringCaseAndNullListsAll()
+        {
+            using (var api = new ApiContext())
+            {
+                string unique = TestDb.Unique().ToString();
+                string classification = "Drug Zq" + unique + "Class";
+                api.CreateReportDrugClassification(new ReportDrugClassificationModel { Classification = classification });
+
+                Assert.Single(api.GetReportDrugClassification("zq" + unique + "c"));
+                Assert.Single(api.GetReportDrugClassification("Zq" + unique + "_lass"));
+                Assert.Empty(api.GetReportDrugClassification("Zq" + unique + "X"));
+                Assert.Contains(api.GetReportDrugClassification(null), c => c.Classification == classification);
+            }
+        }
+
+        private static int NewReportType(ApiContext api)
+        {
+            string type = "Type " + TestDb.Unique();
+            api.CreateReportType(new ReportTypeModel { Type = type }, "tester");
+            return api.GetReportTypes(type).Single().ID;
+        }
+
+        private static int NewReport(ApiContext api)
+        {
+            string title = "Report " + TestDb.Unique();
+            api.CreateReport(new ReportModel { Title = title, ReportTypeID = NewReportType(api), ReportPriorityID = 1, ReportGroupID = 1, ReportKeywords = new List<ReportKeywordModel>() }, "tester");
+            return api.GetReports(title).Single().ID;
+        }
+
+        private static int NewKeyword(ApiContext api)
+        {
+            string name = "Keyword " + TestDb.Unique();
+            api.CreateKeyword(new KeywordModel { Name = name });
+            return api.GetKeywordByName(name).ID;
+        }
+    }
+}
