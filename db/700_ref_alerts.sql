@@ -5,6 +5,7 @@
 -- maps, and the [DataManagement] procedures the alert admin calls use.
 -- Reads: Ref.ICPCCode, Ref.ATCCode and Ref.LOINCCode (other files' tables) to show and resolve codes.
 SET check_function_bodies = off;
+SET client_min_messages = warning;
 
 CREATE SCHEMA IF NOT EXISTS "Ref";
 CREATE SCHEMA IF NOT EXISTS "DataManagement";

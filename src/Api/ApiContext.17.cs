@@ -450,14 +450,13 @@ namespace LanraTec.Data.Api
                 recordsProcesses = items.Count;
 
                 var dateTimeDifference = DateTime.Now - startTime;
-                // Visit timings are recorded under the Consultations table value.
-                CreatePracticeExtractionTiming(practiceID, ExtractionTable.Consultations, items.Count, dateTimeDifference);
+                CreatePracticeExtractionTiming(practiceID, ExtractionTable.PatientVisits, items.Count, dateTimeDifference);
 
 
             }
             catch (Exception ex)
             {
-                errors.Add("ProcessExtractedVisitReasonsViaBulkInsert: Error occurred - " + ex.Message);
+                errors.Add("ProcessExtractedPatientVisitsViaBulkInsert: Error occurred - " + ex.Message);
             }
             finally
             {

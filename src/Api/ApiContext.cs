@@ -328,7 +328,7 @@ namespace LanraTec.Data.Api
 			{
 				// Failures are added to the caller's error list instead of being thrown, so
 				// processing of other work can continue.
-				errors.Add("ProcessExtractedAppointmentDatesViaBulkInsert: Error occurred - " + ex.Message);
+				errors.Add("ProcessACGTriggerPatientRecords: Error occurred - " + ex.Message);
 			}
 			finally
 			{
