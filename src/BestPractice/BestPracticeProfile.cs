@@ -54,6 +54,11 @@ namespace LanraTec.Data.BestPractice
                 .ForMember(dest => dest.Title, opt => opt.Ignore())
                 .ForMember(dest => dest.WorkPhone, opt => opt.Ignore());
 
+            // Converts the email picked in the Patient map to its address; no email becomes an
+            // empty string.
+            CreateMap<PatientEmail, string>()
+                .ConvertUsing(email => email == null ? string.Empty : email.Email);
+
             CreateMap<Medication, MedicationModel>()
                 .ForMember(dest => dest.Drug, opt => opt.MapFrom(source => source))
                 .ForMember(dest => dest.Date, opt => opt.MapFrom(source => source.Created))

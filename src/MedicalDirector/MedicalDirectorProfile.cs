@@ -15,6 +15,11 @@ namespace LanraTec.Data.MedicalDirector
                 .ForMember(dest => dest.Id, opt => opt.MapFrom(source => source.RESOURCE_ID))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(source => source.NAME));
 
+            // A consultation's practitioner comes from its Staff row.
+            CreateMap<Staff, PractitionerModel>()
+                .ForMember(dest => dest.Id, opt => opt.MapFrom(source => source.RESOURCE_ID))
+                .ForMember(dest => dest.Name, opt => opt.MapFrom(source => source.NAME));
+
             // Email maps from the newest email whose address is not blank after trimming; with
             // none found the PatientEmail map below yields an empty string. Enabled is true only
             // for status codes "A" and "V", and the raw code is kept in MDStatusCode. FIRST_NAME,

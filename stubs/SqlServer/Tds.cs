@@ -307,6 +307,7 @@ sealed class TdsWriter(TdsPipe pipe)
 {
     readonly MemoryStream ms = new();
     (byte Token, ushort Status, ushort Cmd, long Count)? pendingDone;
+    public bool DonePending => pendingDone != null;
 
     public void U8(byte v) { FlushDone(); ms.WriteByte(v); }
     public void U16(int v) { U8((byte)v); U8((byte)(v >> 8)); }
