@@ -195,7 +195,8 @@ LANGUAGE sql STABLE AS $$
 $$;
 
 -- ACG EDC codes and classifications: the same rows as "Ref"."EDCCode"/"Ref"."EDCClassification".
--- A null @Search lists every row; lists include deleted rows (IsDeleted is returned).
+-- @Search matches as LIKE '%' + @Search + '%' (case-insensitive); a null @Search lists every row;
+-- lists include deleted rows (IsDeleted is returned).
 -- The status procedures take @Active: IsDeleted = NOT @Active.
 
 CREATE OR REPLACE FUNCTION "DataManagement"."List_ACG_EDC_Code"("Search" text DEFAULT NULL)
@@ -207,7 +208,7 @@ LANGUAGE sql STABLE AS $$
            c."CreatedBy"::text, c."CreatedDate", c."UpdatedBy"::text, c."UpdatedDate"
     FROM "Ref"."EDCCode" c
     LEFT JOIN "Ref"."EDCClassification" k ON k."ID" = c."EDCClassificationID"
-    WHERE "Search" IS NULL OR strpos(lower(c."Code"), lower("Search")) > 0
+    WHERE "Search" IS NULL OR c."Code" ILIKE '%' || "Search" || '%'
     ORDER BY c."Code";
 $$;
 
@@ -259,7 +260,7 @@ RETURNS TABLE("GCPHNID" integer, "Classification" text, "IsDeleted" boolean)
 LANGUAGE sql STABLE AS $$
     SELECT k."ID", k."Classification", k."IsDeleted"
     FROM "Ref"."EDCClassification" k
-    WHERE "Search" IS NULL OR strpos(lower(k."Classification"), lower("Search")) > 0
+    WHERE "Search" IS NULL OR k."Classification" ILIKE '%' || "Search" || '%'
     ORDER BY k."Classification";
 $$;
 

@@ -3,7 +3,8 @@
 #   bash stubs/start.sh CMD ARGS...      exits with CMD's status
 # - PostgreSQL 15 (Debian), a cluster of its own on 127.0.0.1:$PGSTUB_PORT (55432), superuser postgres, trust auth;
 #   databases Api (db/*.sql), BestPractice (stubs/BestPractice/*.sql), MedicalDirector (stubs/MedicalDirector/*.sql),
-#   each with the operators = and <> between boolean and integer (EF writes [Active] = 1).
+#   each with the operators = and <> between boolean and integer (EF writes [Active] = 1) and integer -> boolean as an
+#   assignment cast (T-SQL writes 1/0 into bit columns).
 # - The SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:$SQLSTUB_PORT (14330); SQLSTUB_LOG=1 logs its requests
 #   to its log file, which is printed if the command fails.
 # - Azurite (blob, queue, table on 127.0.0.1) when npm's azurite is installed.
@@ -39,7 +40,7 @@ stop   # leftovers of a run that was killed
 mkdir -p "$STATE"
 echo $$ > "$STATE/owner"
 trap 'rc=$?; stop; exit $rc' EXIT
-trap 'exit 143' TERM INT
+trap 'exit 143' TERM INT   # while starting up
 
 # The stand-in is built first, so a build error stops the run before anything starts.
 flock /tmp/lanratec-stub-build.lock dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -c Release -nologo -v q \
@@ -55,7 +56,8 @@ pg pg_ctl -D "$PGDIR/data" -l "$PGDIR/server.log" -w -t 60 \
     start >/dev/null || { cat "$PGDIR/server.log" >&2; exit 1; }
 
 psql_() { PGOPTIONS='-c client_min_messages=warning' psql -X -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p "$PGSTUB_PORT" -U postgres "$@"; }
-load() {   # load DATABASE FOLDER: create it, add the boolean/integer operators, run FOLDER/*.sql in file-name order
+load() {   # load DATABASE FOLDER: create it, add the boolean/integer operators and let integers be stored in boolean
+           # columns (SET [IsDeleted] = 1), then run FOLDER/*.sql in file-name order
     psql_ -d postgres -c "CREATE DATABASE \"$1\""
     psql_ -d "$1" <<'SQL'
 CREATE FUNCTION public.bool_eq_int(boolean, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1::int = $2';
@@ -66,6 +68,7 @@ CREATE OPERATOR public.= (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = publ
 CREATE OPERATOR public.<> (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = public.bool_ne_int, COMMUTATOR = <>, NEGATOR = =);
 CREATE OPERATOR public.= (LEFTARG = integer, RIGHTARG = boolean, FUNCTION = public.int_eq_bool, COMMUTATOR = =, NEGATOR = <>);
 CREATE OPERATOR public.<> (LEFTARG = integer, RIGHTARG = boolean, FUNCTION = public.int_ne_bool, COMMUTATOR = <>, NEGATOR = =);
+UPDATE pg_catalog.pg_cast SET castcontext = 'a' WHERE castsource = 'integer'::regtype AND casttarget = 'boolean'::regtype;
 SQL
     local f
     for f in $(LC_ALL=C ls "$2"/*.sql 2>/dev/null); do
@@ -90,8 +93,12 @@ if [ -n "$AZURITE" ] && ! answers 10000; then
     for _ in $(seq 100); do answers 10000 && answers 10001 && break; sleep 0.1; done
 fi
 
+# CMD runs in the background so that a TERM/INT to this script stops it and the stand-ins at once.
+if { true <&0; } 2>/dev/null; then "$@" <&0 & else "$@" </dev/null & fi
+CMD_PID=$!
+trap 'kill -TERM $CMD_PID 2>/dev/null; wait $CMD_PID; exit 143' TERM INT
 set +e
-"$@"
+wait $CMD_PID
 rc=$?
 if [ $rc -ne 0 ] && [ "${SQLSTUB_LOG:-}" = 1 ]; then tail -n 200 "$STATE/stub.log" >&2; fi
 exit $rc

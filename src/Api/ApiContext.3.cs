@@ -142,7 +142,7 @@ namespace LanraTec.Data.Api
 
         public List<PracticeFunctionDetailModel> GetAuditFunctionDetails(int practiceID)
         {
-            string result = "[AUDIT].[GetPracticeWebJobsDetailsByPHN]";
+            string result = "[AUDIT].[GetPracticeWebJobsDetails]";
 
             try
             {

@@ -384,6 +384,7 @@ sealed class Rewriter
                 o.Add("CAST(" + Emit(i + 2, asAt) + " AS " + SqlType(asAt + 1, end) + ")");
                 return true;
             }
+            case "CONVERT": o.Add("CAST(" + A(1) + " AS " + SqlType(args[0].From, args[0].To) + ")"); return true;
             case "DATEADD":
                 string unit = Part(0) == "quarter" ? "3 month" : "1 " + Part(0);
                 o.Add($"(({A(2)}) + ({A(1)}) * interval '{unit}')");

@@ -1,5 +1,6 @@
 // One client session of the SQL Server stand-in: login, SQL batches, RPCs (procedures and sp_executesql),
 // transaction-manager requests and attentions, run on one Npgsql connection.
+using System.Collections.Concurrent;
 using System.Data;
 using System.Net.Sockets;
 using System.Text;
@@ -31,15 +32,37 @@ sealed class Session(TcpClient client)
     NpgsqlTransaction? tx;
     byte[] txId = [];
     long txCount;
+    readonly BlockingCollection<(byte Type, byte Status, byte[] Data)> inbox = [];
+    volatile NpgsqlCommand? running;
 
-    public void Run()
+    /// <summary>Reads requests on its own thread, so that an attention can cancel the running PostgreSQL command.</summary>
+    void ReadLoop()
     {
-        w = new TdsWriter(pipe);
         try
         {
             while (pipe.Read() is { } msg)
             {
-                if ((pipe.Status & 0x08) != 0 && msg.Type != 6 && tx != null) { tx.Rollback(); tx = null; } // reset connection
+                if (msg.Type == 6) running?.Cancel();
+                inbox.Add(msg);
+            }
+        }
+        catch (Exception) { }
+        finally
+        {
+            inbox.CompleteAdding();
+            running?.Cancel(); // the client went away
+        }
+    }
+
+    public void Run()
+    {
+        w = new TdsWriter(pipe);
+        new Thread(ReadLoop) { IsBackground = true }.Start();
+        try
+        {
+            foreach (var msg in inbox.GetConsumingEnumerable())
+            {
+                if ((msg.Status & 0x08) != 0 && msg.Type != 6 && tx != null) { tx.Rollback(); tx = null; } // reset connection
                 switch (msg.Type)
                 {
                     case 0x12: PreLogin(); break;
@@ -120,9 +143,11 @@ sealed class Session(TcpClient client)
             return c;
         }
         if (db == "" || db.Equals("master", StringComparison.OrdinalIgnoreCase)) return Open("postgres");
+        try { return Open(db); }
+        catch (PostgresException e) when (e.SqlState == "3D000") { } // no such database: look for it in any case
         using (var admin = Open("postgres"))
         {
-            using var cmd = new NpgsqlCommand("SELECT datname FROM pg_database WHERE lower(datname) = lower($1) ORDER BY datname = $1 DESC LIMIT 1", admin);
+            using var cmd = new NpgsqlCommand("SELECT datname FROM pg_database WHERE lower(datname) = lower($1) LIMIT 1", admin);
             cmd.Parameters.Add(new NpgsqlParameter { Value = db });
             db = cmd.ExecuteScalar() as string ?? throw new StubError(4060, $"database \"{db}\" does not exist");
         }
@@ -144,7 +169,7 @@ sealed class Session(TcpClient client)
         var r = new TdsReader(d);
         r.SkipAllHeaders();
         int nameLength = r.U16();
-        string proc = nameLength == 0xFFFF ? (r.U16() == 10 ? "sp_executesql" : "(unsupported procedure id)") : r.Chars(nameLength);
+        string proc = nameLength == 0xFFFF ? (r.U16() is var id && id == 10 ? "sp_executesql" : $"(procedure id {id})") : r.Chars(nameLength);
         r.U16(); // option flags
         var ps = new List<RpcParam>();
         while (!r.End && r.Buffer[r.Pos] is not (0x80 or 0xFF or 0xFE))
@@ -264,7 +289,7 @@ sealed class Session(TcpClient client)
             return index[name] = "$" + used.Count;
         });
         if (Log) Console.Error.WriteLine($"  -> {text}");
-        using var cmd = new NpgsqlCommand(text, pg);
+        using var cmd = Command(text);
         cmd.Parameters.AddRange(used.ToArray());
         using var rd = cmd.ExecuteReader();
         string first = Rewriter.Tokenize(sql).FirstOrDefault().Text?.ToUpperInvariant() ?? "";
@@ -337,8 +362,8 @@ sealed class Session(TcpClient client)
         if (Log) Console.Error.WriteLine($"  -> {text}");
         var outs = call.Args.Where(a => a.Out && a.Var != null).ToList();
         bool cursors = fn.Returns == "refcursor" && fn.ReturnsSet;
-        var own = cursors && tx == null ? pg.BeginTransaction() : null;
-        using (var cmd = new NpgsqlCommand(text, pg))
+        using var own = cursors && tx == null ? pg.BeginTransaction() : null; // cursors live until the transaction ends
+        using (var cmd = Command(text))
         {
             cmd.Parameters.AddRange(parameters.ToArray());
             if (fn.Returns == "void") { cmd.ExecuteNonQuery(); }
@@ -348,7 +373,7 @@ sealed class Session(TcpClient client)
                 using (var rd = cmd.ExecuteReader()) while (rd.Read()) names.Add(rd.GetString(0));
                 foreach (var name in names)
                 {
-                    using var fetch = new NpgsqlCommand($"FETCH ALL FROM {Quote(name)}; CLOSE {Quote(name)}", pg);
+                    using var fetch = Command($"FETCH ALL FROM {Quote(name)}; CLOSE {Quote(name)}");
                     using var rd = fetch.ExecuteReader();
                     SendResults(rd, inProc, 0);
                 }
@@ -371,6 +396,9 @@ sealed class Session(TcpClient client)
         }
         own?.Commit();
     }
+
+    /// <summary>A command on the session's connection that an attention may cancel.</summary>
+    NpgsqlCommand Command(string text) => running = new NpgsqlCommand(text, pg);
 
     static string Quote(string name) => "\"" + name.Replace("\"", "\"\"") + "\"";
 

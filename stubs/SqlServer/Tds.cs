@@ -10,27 +10,26 @@ namespace SqlServerStub;
 sealed class TdsPipe(Stream stream)
 {
     public int PacketSize = 4096;
-    /// <summary>Status bits of the first packet of the last message (0x08/0x10: reset connection).</summary>
-    public byte Status;
     byte packetId;
 
-    /// <summary>The next message as (type, payload); type 6 is an attention, which drops any partial message.</summary>
-    public (byte Type, byte[] Data)? Read()
+    /// <summary>The next message: type, status bits of its first packet (0x08: reset connection) and payload.
+    /// An attention (type 6) drops any partial message.</summary>
+    public (byte Type, byte Status, byte[] Data)? Read()
     {
         var body = new MemoryStream();
         var head = new byte[8];
-        byte type = 0;
+        byte type = 0, status = 0;
         while (true)
         {
             if (!ReadExact(head)) return null;
             var data = new byte[BinaryPrimitives.ReadUInt16BigEndian(head.AsSpan(2)) - 8];
             if (!ReadExact(data)) return null;
-            if (head[0] == 6) return (6, data);
-            if (body.Length == 0 && type == 0) { type = head[0]; Status = head[1]; }
+            if (head[0] == 6) return (6, head[1], data);
+            if (type == 0) { type = head[0]; status = head[1]; }
             body.Write(data);
             if ((head[1] & 1) == 0) continue;
             if ((head[1] & 2) != 0) { body.SetLength(0); type = 0; continue; } // ignore bit: client withdrew the message
-            return (type, body.ToArray());
+            return (type, status, body.ToArray());
         }
     }
 

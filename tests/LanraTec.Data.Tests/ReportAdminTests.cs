@@ -39,7 +39,7 @@ namespace LanraTec.Data.Tests
                     ReportKeywords = new List<ReportKeywordModel>()
                 }, "tester");
 
-                var listed = Assert.Single(api.GetReports(title));
+                var listed = Assert.Single(api.GetReports(title.ToLowerInvariant()));
                 Assert.Equal("Checks & balances", listed.Description);
                 Assert.Equal("High", listed.Priority);
                 Assert.Equal("Clinical", listed.Group);
@@ -146,8 +146,9 @@ namespace LanraTec.Data.Tests
         {
             using (var api = new ApiContext())
             {
-                int first = NewKeyword(api);
-                int second = NewKeyword(api);
+                string firstName = "Keyword " + TestDb.Unique();
+                int first = NewKeyword(api, firstName);
+                int second = NewKeyword(api, "Keyword " + TestDb.Unique());
                 string title = "Keyword report " + TestDb.Unique();
                 api.CreateReport(new ReportModel
                 {
@@ -160,12 +161,34 @@ namespace LanraTec.Data.Tests
                 var report = Assert.Single(api.GetReports(title));
                 var kept = Assert.Single(report.ReportKeywords);
                 Assert.Equal(first, kept.KeywordID);
+                Assert.Equal(firstName, kept.Keyword);
 
                 kept.IsDeleted = true;
                 report.ReportKeywords.Add(new ReportKeywordModel { ID = -1, ReportID = report.ID, KeywordID = second });
                 api.UpdateReport(report, "tester");
 
                 Assert.Equal(new[] { second }, api.GetReport(report.ID).ReportKeywords.Select(k => k.KeywordID));
+            }
+        }
+
+        [Fact]
+        public void DiagnosisCriterionTakesAKnownIcpcCodeAndRefusesAnUnknownOne()
+        {
+            using (var api = new ApiContext())
+            {
+                int reportId = NewReport(api);
+                string icpc = "Q" + TestDb.Unique();
+                TestDb.Execute(TestDb.Api, "INSERT INTO [Ref].[ICPCCode] ([TermID], [ICPC], [ICPCClassificationID], [CreatedBy], [CreatedDate]) VALUES (1, @p0, 1, 'test', @p1)", icpc, DateTime.Now);
+                api.CreateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = "Diagnosis class " + icpc });
+                int classId = Assert.Single(api.GetReportDiagnosisClassification("Diagnosis class " + icpc)).GCPHNID;
+
+                api.CreateReportDiagnosis(new ReportDiagnosisModel { ReportID = reportId, ICPC2 = icpc.ToLowerInvariant(), DiagnosisClassificationID = classId });
+
+                var listed = Assert.Single(api.GetReportDiagnosis(icpc));
+                Assert.Equal(icpc, listed.ICPC2);
+                Assert.Equal(reportId, listed.ReportID);
+                Assert.Throws<SqlException>(() => api.CreateReportDiagnosis(new ReportDiagnosisModel { ReportID = reportId, ICPC2 = icpc + "X", DiagnosisClassificationID = classId }));
+                Assert.Single(api.GetReportDiagnosis(icpc));
             }
         }
 
@@ -198,7 +221,8 @@ namespace LanraTec.Data.Tests
                 string classification = "Diagnosis class " + TestDb.Unique();
                 api.CreateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = classification });
 
-                Assert.Throws<SqlException>(() => api.UpdateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = classification + " v2" }));
+                var refused = Assert.Throws<SqlException>(() => api.UpdateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = classification + " v2" }));
+                Assert.Contains("@ID", refused.Message);
                 Assert.Single(api.GetReportDiagnosisClassification(classification));
             }
         }
@@ -233,9 +257,8 @@ namespace LanraTec.Data.Tests
             return api.GetReports(title).Single().ID;
         }
 
-        private static int NewKeyword(ApiContext api)
+        private static int NewKeyword(ApiContext api, string name)
         {
-            string name = "Keyword " + TestDb.Unique();
             api.CreateKeyword(new KeywordModel { Name = name });
             return api.GetKeywordByName(name).ID;
         }

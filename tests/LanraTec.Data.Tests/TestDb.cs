@@ -1,3 +1,7 @@
+// Mono's configuration reader is not safe for a first read from several threads at once, and the
+// tests share one database and one queue: the test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LanraTec.Data.Tests
 {
     using System;

@@ -7,5 +7,10 @@ namespace LanraTec.Models.Api
     /// </summary>
     public class MessageHandlingDetailModel
     {
+        public int  PracticeID                          { get; set; }
+        /// <summary>
+        /// Whether the practice's client shows the medication-safety notification messages.
+        /// </summary>
+        public bool MedicationSafetyNotificationsEnabled { get; set; }
     }
 }
