@@ -91,7 +91,8 @@ namespace LanraTec.Data.Tests
             using (var api = new ApiContext())
             {
                 int classId = NewEdcClassification(api, out string classification);
-                int impactId = NewEdcImpact("H" + TestDb.Unique(), out string impact);
+                string impact = "H" + TestDb.Unique();
+                int impactId = NewEdcImpact(impact);
                 Assert.Contains(api.GetEDCImpactValue(), i => i.ID == impactId && i.Code == impact);
                 string code = "EDC" + TestDb.Unique();
                 api.CreateEDCCode(new EDCCodeModel { Code = code, EDCClassificationID = classId, EDCImpactID = impactId }, "tester");
@@ -101,7 +102,8 @@ namespace LanraTec.Data.Tests
                 Assert.Equal(impact, listed.EDCImpact);
                 Assert.Equal(code, api.GetEDCCode(listed.ID).Code);
 
-                int otherImpactId = NewEdcImpact("L" + TestDb.Unique(), out string otherImpact);
+                string otherImpact = "L" + TestDb.Unique();
+                int otherImpactId = NewEdcImpact(otherImpact);
                 api.UpdateEDCCode(new EDCCodeModel { ID = listed.ID, Code = code + "X", EDCClassificationID = classId, EDCImpactID = otherImpactId }, "tester");
                 var read = api.GetEDCCode(listed.ID);
                 Assert.Equal(code + "X", read.Code);
@@ -425,9 +427,8 @@ namespace LanraTec.Data.Tests
         }
 
         /// <summary>EDC impacts have no create call: the test puts its own row in.</summary>
-        private static int NewEdcImpact(string code, out string stored)
+        private static int NewEdcImpact(string code)
         {
-            stored = code;
             TestDb.Execute(TestDb.Api, "INSERT INTO [Ref].[EDCImpact] ([Code], [IsDeleted]) VALUES (@p0, @p1)", code, false);
             return Convert.ToInt32(TestDb.Scalar(TestDb.Api, "SELECT [ID] FROM [Ref].[EDCImpact] WHERE [Code] = @p0", code));
         }

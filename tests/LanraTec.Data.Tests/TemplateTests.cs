@@ -19,9 +19,6 @@ namespace LanraTec.Data.Tests
     {
         public TemplateTests()
         {
-            // Under Mono, HttpUtility's first use outside the default AppDomain (xunit's) reads the web
-            // configuration and loses App.config; a set encoder keeps it. Belongs in TestDb.RegisterMaps.
-            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
             TestDb.RegisterMaps();
         }
 

@@ -18,6 +18,13 @@ namespace LanraTec.Data.Tests
         private static bool registered;
         private static int next = Environment.TickCount & 0xFFFFF;
 
+        static TestDb()
+        {
+            // Under Mono, HttpUtility's first use outside the default AppDomain (xunit's) reads the
+            // web configuration and loses App.config; an encoder set beforehand keeps it.
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+        }
+
         public static string Api => ConfigurationManager.ConnectionStrings["ApiContext"].ConnectionString;
         public static string BestPractice => ConfigurationManager.ConnectionStrings["BestPractice"].ConnectionString;
         public static string MedicalDirector => ConfigurationManager.ConnectionStrings["MedicalDirector"].ConnectionString;
