@@ -49,7 +49,7 @@ namespace LanraTec.Data.Api
         public bool GetPatientOptOutStatus(int practiceId, string eid)
         {
             ValidateParameter(practiceId, "practiceId", "PracticeID");
-            ValidateParameter(practiceId, "eid", "EID");
+            ValidateParameter(eid, "eid", "EID");
 
             var status = Database.SqlQuery<OptOutStatus>("EXEC [API].[GetPatientOptOutStatus] @EID, @PracticeID",
                 new SqlParameter("EID", eid), new SqlParameter("PracticeID", practiceId)).FirstOrDefault();
@@ -68,7 +68,7 @@ namespace LanraTec.Data.Api
         public void SetPatientSecondaryUsageOptedOutStatus(int practiceId, string eid, bool status)
         {
             ValidateParameter(practiceId, "practiceId", "Practice");
-            ValidateParameter(practiceId, "eid", "Patient");
+            ValidateParameter(eid, "eid", "Patient");
 
             // Secondary usage opt-out is stored separately from the general opt-out that
             // SetPatientOptOutStatus sets.
@@ -87,7 +87,7 @@ namespace LanraTec.Data.Api
         public void SetPatientOptOutStatus(int practiceId, string eid, bool status, bool practiceSoftware = false)
         {
             ValidateParameter(practiceId, "practiceId", "Practice");
-            ValidateParameter(practiceId, "eid", "Patient");
+            ValidateParameter(eid, "eid", "Patient");
 
             // The practiceSoftware flag defaults to false and is passed to the procedure together
             // with the status.
@@ -104,7 +104,7 @@ namespace LanraTec.Data.Api
         public void SetPatientLinkMyDataOptOutStatus(int practiceId, string eid, bool status)
         {
             ValidateParameter(practiceId, "practiceId", "Practice");
-            ValidateParameter(practiceId, "eid", "Patient");
+            ValidateParameter(eid, "eid", "Patient");
 
             // Link my data opt-out uses its own procedure and is kept apart from the other opt-out
             // flags.

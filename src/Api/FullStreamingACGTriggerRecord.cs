@@ -50,9 +50,9 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            // An empty list is sent as DBNull instead of this, since a structured parameter with
+            // An empty list is sent as null (not supplied), since a structured parameter with
             // zero rows cannot be streamed from an enumerator.
-            return new SqlParameter("@ACGTrigger", _inputData.Any() ? (object)this : DBNull.Value)
+            return new SqlParameter("@ACGTrigger", _inputData.Any() ? (object)this : null)
             {
                 TypeName = "PS.udtACGTriggerDetail",
                 SqlDbType = SqlDbType.Structured

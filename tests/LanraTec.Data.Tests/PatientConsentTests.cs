@@ -109,6 +109,8 @@ namespace LanraTec.Data.Tests
                 Assert.Equal("practiceId", Assert.Throws<ArgumentOutOfRangeException>(() => api.SetPatientLinkMyDataOptOutStatus(0, "E1", true)).ParamName);
                 Assert.Equal("practiceId", Assert.Throws<ArgumentOutOfRangeException>(() => api.GetPatientSharingDetail(0, "E1")).ParamName);
                 Assert.Equal("eid", Assert.Throws<ArgumentOutOfRangeException>(() => api.GetPatientSharingDetail(1, "")).ParamName);
+                Assert.Equal("eid", Assert.Throws<ArgumentOutOfRangeException>(() => api.GetPatientOptOutStatus(1, "")).ParamName);
+                Assert.Equal("eid", Assert.Throws<ArgumentOutOfRangeException>(() => api.SetPatientSecondaryUsageOptedOutStatus(1, null, true)).ParamName);
                 Assert.Equal("PracticeID", Assert.Throws<ArgumentOutOfRangeException>(() => api.UpdatePatientStatuses(new UpdatePatientStatusModel { Patients = new List<PatientStatusDetailModel>() })).ParamName);
             }
         }
