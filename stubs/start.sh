@@ -14,7 +14,7 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 export PGSTUB_PORT=${PGSTUB_PORT:-55432} SQLSTUB_PORT=${SQLSTUB_PORT:-14330}
 STATE=/tmp/lanratec-stack-$SQLSTUB_PORT      # pids and logs of this stack
 PGDIR=/tmp/lanratec-pg-$PGSTUB_PORT          # the cluster (owned by postgres)
-AZDIR=/tmp/lanratec-azurite
+AZDIR=/tmp/lanratec-azurite-$SQLSTUB_PORT
 PGBIN=/usr/lib/postgresql/15/bin
 [ $# -gt 0 ] || { echo "usage: bash stubs/start.sh CMD ARGS..." >&2; exit 2; }
 

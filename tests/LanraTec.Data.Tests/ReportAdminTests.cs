@@ -43,6 +43,9 @@ namespace LanraTec.Data.Tests
                 Assert.Equal("Checks & balances", listed.Description);
                 Assert.Equal("High", listed.Priority);
                 Assert.Equal("Clinical", listed.Group);
+                // The priority and group are picked from these lists.
+                Assert.Contains(api.GetReportPriorityNames(), p => p.ID == listed.ReportPriorityID && p.Priority == listed.Priority);
+                Assert.Contains(api.GetReportGroupNames(), g => g.ID == listed.ReportGroupID && g.Name == listed.Group);
 
                 var read = api.GetReport(listed.ID);
                 Assert.Equal(title, read.Title);

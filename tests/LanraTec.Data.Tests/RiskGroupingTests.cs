@@ -23,7 +23,7 @@ namespace LanraTec.Data.Tests
                 string uid = "U" + TestDb.Unique();
                 var now = DateTime.Now;
                 var batch = Batch();
-                batch.Patients.Add(new ExtractPatientModel { ID = 11, UID = uid, GenderCode = "F", StatusCode = "A", Created = now });
+                batch.Patients.Add(new ExtractPatientModel { ID = 11, EID = "E" + uid, UID = uid, GenderCode = "F", StatusCode = "A", Created = now });
                 batch.Staff.Add(new ExtractStaffModel { ID = 21, IsDoctor = true, Created = now });
                 batch.PatientVisits.Add(new ExtractPatientVisitModel { ID = 31, PatientID = 11, StaffID = 21, VisitDate = new DateTime(2024, 3, 4), Created = now });
                 batch.VisitReasons.Add(new ExtractVisitReasonModel { ID = 41, PatientID = 11, StaffID = 21, VisitDate = new DateTime(2024, 3, 4), BPTermID = "2345", Created = now });
