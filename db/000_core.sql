@@ -2,17 +2,20 @@
 -- reference-data Model context call): schemas and the tables that many jobs share.
 -- Identifiers are quoted and spelled as the C# code spells them (see notes/CONVENTIONS.md).
 -- Later-numbered files add the procedures (functions) and the tables of single jobs.
+-- Re-runnable: objects are created only when missing, seed rows only when absent.
 
-CREATE SCHEMA "API";
-CREATE SCHEMA "AUDIT";
-CREATE SCHEMA "Alerts";
-CREATE SCHEMA "DataManagement";
-CREATE SCHEMA "PS";
-CREATE SCHEMA "Reports";
-CREATE SCHEMA "Ref";
-CREATE SCHEMA "Dashboard";
+SET check_function_bodies = off;
+
+CREATE SCHEMA IF NOT EXISTS "API";
+CREATE SCHEMA IF NOT EXISTS "AUDIT";
+CREATE SCHEMA IF NOT EXISTS "Alerts";
+CREATE SCHEMA IF NOT EXISTS "DataManagement";
+CREATE SCHEMA IF NOT EXISTS "PS";
+CREATE SCHEMA IF NOT EXISTS "Reports";
+CREATE SCHEMA IF NOT EXISTS "Ref";
+CREATE SCHEMA IF NOT EXISTS "Dashboard";
 -- "dbo" is not a built-in schema in PostgreSQL.
-CREATE SCHEMA "dbo";
+CREATE SCHEMA IF NOT EXISTS "dbo";
 
 -- ---------------------------------------------------------------------------------------------
 -- Reference tables
@@ -20,7 +23,7 @@ CREATE SCHEMA "dbo";
 
 -- Ref.ExtractionTable: one row per extracted record type. The IDs are the values of the C# enum
 -- LanraTec.Models.Enumerations.ExtractionTable, sent by the code as @ExtractionTableID.
-CREATE TABLE "Ref"."ExtractionTable" (
+CREATE TABLE IF NOT EXISTS "Ref"."ExtractionTable" (
     "ID"           integer PRIMARY KEY,
     "Description"  varchar(255),
     "TableName"    varchar(255),
@@ -53,11 +56,12 @@ INSERT INTO "Ref"."ExtractionTable" ("ID", "Description", "TableName") VALUES
     (17, 'Prescription',     'Prescription'),
     (18, 'VisitReason',      'VisitReason'),
     (19, 'PapSmear',         'PapSmear'),
-    (20, 'Birth',            'Birth');
+    (20, 'Birth',            'Birth')
+ON CONFLICT ("ID") DO NOTHING;
 
 -- Ref.PostCode: the reference-data Model's PostCodes set (Code, Suburb, Latitude decimal(10,8),
 -- Longitude decimal(11,8)); practices point at it through PostCodeID.
-CREATE TABLE "Ref"."PostCode" (
+CREATE TABLE IF NOT EXISTS "Ref"."PostCode" (
     "ID"          serial PRIMARY KEY,
     "Code"        varchar(10) NOT NULL,
     "Suburb"      varchar(255),
@@ -76,7 +80,7 @@ CREATE TABLE "Ref"."PostCode" (
 
 -- dbo.PHN: entity Phn, [Table("[dbo].[PHN]")]. EF6 parses the bracketed name into schema "dbo"
 -- and table "PHN" and emits FROM [dbo].[PHN].
-CREATE TABLE "dbo"."PHN" (
+CREATE TABLE IF NOT EXISTS "dbo"."PHN" (
     "ID"        serial PRIMARY KEY,
     "PHNName"   varchar(255) NOT NULL,
     "ADGUID"    varchar(50) NOT NULL,
@@ -85,18 +89,19 @@ CREATE TABLE "dbo"."PHN" (
 
 -- Practice software packages (entity PracticeSoftware {ID, PackageName}). PackageName is what
 -- the code compares, e.g. "medical director" in the allergic-reaction import.
-CREATE TABLE "dbo"."PracticeSoftware" (
+CREATE TABLE IF NOT EXISTS "dbo"."PracticeSoftware" (
     "ID"          serial PRIMARY KEY,
     "PackageName" varchar(255) NOT NULL
 );
 
 INSERT INTO "dbo"."PracticeSoftware" ("ID", "PackageName") VALUES
     (1, 'best practice'),
-    (2, 'medical director');
-ALTER SEQUENCE "dbo"."PracticeSoftware_ID_seq" RESTART WITH 3;
+    (2, 'medical director')
+ON CONFLICT ("ID") DO NOTHING;
+SELECT setval('"dbo"."PracticeSoftware_ID_seq"', (SELECT max("ID") FROM "dbo"."PracticeSoftware"));
 
 -- Practice groups (entity PracticeGroup {ID, GroupName}).
-CREATE TABLE "dbo"."PracticeGroup" (
+CREATE TABLE IF NOT EXISTS "dbo"."PracticeGroup" (
     "ID"        serial PRIMARY KEY,
     "GroupName" varchar(255) NOT NULL
 );
@@ -104,7 +109,7 @@ CREATE TABLE "dbo"."PracticeGroup" (
 -- dbo.Practice: one row per practice. Columns are named as entity PracticeInformation names
 -- them (EncryptedID is the practice token), plus the extraction settings of entity
 -- PracticeExtractValues and the values ingestion writes (MaxPatientID, LastRun).
-CREATE TABLE "dbo"."Practice" (
+CREATE TABLE IF NOT EXISTS "dbo"."Practice" (
     "PracticeID"                   serial PRIMARY KEY,
     "OrganisationName"             varchar(255) NOT NULL,
     "Abbreviation"                 varchar(20) NOT NULL,
@@ -132,7 +137,7 @@ CREATE TABLE "dbo"."Practice" (
 
 -- dbo.vwPracticeInformation: entity PracticeInformation ([Table("vwPracticeInformation")], default
 -- schema dbo), the ApiContext.Practices DbQuery. Every mapped column is here.
-CREATE VIEW "dbo"."vwPracticeInformation" AS
+CREATE OR REPLACE VIEW "dbo"."vwPracticeInformation" AS
 SELECT p."PracticeID",
        p."Abbreviation",
        p."ADGUID",
@@ -158,7 +163,7 @@ WHERE p."IsDeleted" = false;
 -- ---------------------------------------------------------------------------------------------
 
 -- Columns of PS.udtExtractPatient (in its order) plus the consent flags.
-CREATE TABLE "PS"."Patient" (
+CREATE TABLE IF NOT EXISTS "PS"."Patient" (
     "ID"                     serial PRIMARY KEY,
     "PracticeID"             integer NOT NULL,
     "PatientID"              integer,
@@ -186,10 +191,10 @@ CREATE TABLE "PS"."Patient" (
     "LinkMyDataOptOut"       boolean NOT NULL DEFAULT false,
     UNIQUE ("PracticeID", "PatientID")
 );
-CREATE INDEX ON "PS"."Patient" ("PracticeID", "EID");
+CREATE INDEX IF NOT EXISTS "Patient_PracticeID_EID_idx" ON "PS"."Patient" ("PracticeID", "EID");
 
 -- Columns of PS.udtExtractStaff (in its order).
-CREATE TABLE "PS"."Staff" (
+CREATE TABLE IF NOT EXISTS "PS"."Staff" (
     "ID"             serial PRIMARY KEY,
     "PracticeID"     integer NOT NULL,
     "StaffID"        integer,

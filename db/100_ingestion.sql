@@ -1,6 +1,9 @@
 -- Ingestion of an extracted batch (ApiContext.InsertExtractedData and the calls it makes), and
 -- the per-practice deletes DeleteAppointmentDatesForPractice / DeleteMBSBilledForPractice.
 -- Every procedure the code calls is a function of the same schema and name (notes/CONVENTIONS.md).
+-- Re-runnable: types and tables are created only when missing, functions and views replaced.
+
+SET check_function_bodies = off;
 
 -- ---------------------------------------------------------------------------------------------
 -- Table-valued parameter types: the SqlMetaData columns of src/Api/FullStreaming*Record.cs, in
@@ -8,7 +11,7 @@
 -- ---------------------------------------------------------------------------------------------
 
 -- udtExtractPatient (FullStreamingPatientRecord.cs)
-CREATE TYPE "PS"."udtExtractPatient" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPatient" AS (
     "PatientID"            integer,
     "EID"                  varchar(50),
     "UID"                  varchar(50),
@@ -24,10 +27,10 @@ CREATE TYPE "PS"."udtExtractPatient" AS (
     "DateFactor"           integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractStaff (FullStreamingStaffRecord.cs)
-CREATE TYPE "PS"."udtExtractStaff" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractStaff" AS (
     "StaffID"              integer,
     "StatusCode"           char(1),
     "RecordStatus"         integer,
@@ -36,10 +39,10 @@ CREATE TYPE "PS"."udtExtractStaff" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractPathologyRequest (FullStreamingPathologyRequestRecord.cs)
-CREATE TYPE "PS"."udtExtractPathologyRequest" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPathologyRequest" AS (
     "PatientID"            integer,
     "PathologyRequestID"   integer,
     "StaffID"              integer,
@@ -50,10 +53,10 @@ CREATE TYPE "PS"."udtExtractPathologyRequest" AS (
     "TestName"             varchar(250),
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractPatientVisit (FullStreamingPatientVisitRecord.cs)
-CREATE TYPE "PS"."udtExtractPatientVisit" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPatientVisit" AS (
     "PatientVisitID"       integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -64,10 +67,10 @@ CREATE TYPE "PS"."udtExtractPatientVisit" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractAllergicReaction (FullStreamingAllergicReactionRecord.cs)
-CREATE TYPE "PS"."udtExtractAllergicReaction" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractAllergicReaction" AS (
     "PatientID"            integer,
     "AllergicReactionID"   integer,
     "StaffID"              integer,
@@ -79,10 +82,10 @@ CREATE TYPE "PS"."udtExtractAllergicReaction" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractAppointmentDate (FullStreamingAppointmentDateRecord.cs)
-CREATE TYPE "PS"."udtExtractAppointmentDate" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractAppointmentDate" AS (
     "AppointmentDateID"    integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -94,10 +97,10 @@ CREATE TYPE "PS"."udtExtractAppointmentDate" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractClinicalHistory (FullStreamingClinicalHistoryRecord.cs)
-CREATE TYPE "PS"."udtExtractClinicalHistory" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractClinicalHistory" AS (
     "ClinicalHistoryID"    integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -112,10 +115,10 @@ CREATE TYPE "PS"."udtExtractClinicalHistory" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractConsultation (FullStreamingConsultationRecord.cs)
-CREATE TYPE "PS"."udtExtractConsultation" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractConsultation" AS (
     "ConsultationID"       integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -124,10 +127,10 @@ CREATE TYPE "PS"."udtExtractConsultation" AS (
     "Date"                 timestamp,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractDocument (FullStreamingDocumentRecord.cs)
-CREATE TYPE "PS"."udtExtractDocument" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractDocument" AS (
     "PatientID"            integer,
     "DocumentID"           integer,
     "Category"             varchar(50),
@@ -141,10 +144,10 @@ CREATE TYPE "PS"."udtExtractDocument" AS (
     "CheckedDate"          timestamp,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractImmunisation (FullStreamingImmunisationRecord.cs)
-CREATE TYPE "PS"."udtExtractImmunisation" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractImmunisation" AS (
     "ImmunisationID"       integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -154,10 +157,10 @@ CREATE TYPE "PS"."udtExtractImmunisation" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractMBSBilledRecord (FullStreamingMBSBilledRecordRecord.cs)
-CREATE TYPE "PS"."udtExtractMBSBilledRecord" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractMBSBilledRecord" AS (
     "MBSBilledRecordID"    integer,
     "PatientVisitID"       integer,
     "Date"                 timestamp,
@@ -167,10 +170,10 @@ CREATE TYPE "PS"."udtExtractMBSBilledRecord" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractMedication (FullStreamingMedicationRecord.cs)
-CREATE TYPE "PS"."udtExtractMedication" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractMedication" AS (
     "MedicationID"         integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -194,10 +197,10 @@ CREATE TYPE "PS"."udtExtractMedication" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractObservation (FullStreamingObservationRecord.cs)
-CREATE TYPE "PS"."udtExtractObservation" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractObservation" AS (
     "ObservationID"        integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -209,10 +212,10 @@ CREATE TYPE "PS"."udtExtractObservation" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractPathologyResult (FullStreamingPathologyResultRecord.cs)
-CREATE TYPE "PS"."udtExtractPathologyResult" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPathologyResult" AS (
     "PathologyResultID"    integer,
     "PathologyRequestID"   integer,
     "Date"                 timestamp,
@@ -226,10 +229,10 @@ CREATE TYPE "PS"."udtExtractPathologyResult" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractPatientLifestyle (FullStreamingPatientLifestyleRecord.cs)
-CREATE TYPE "PS"."udtExtractPatientLifestyle" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPatientLifestyle" AS (
     "PatientLifestyleID"   integer,
     "PatientID"            integer,
     "MDAllergyStatus"      varchar(20),
@@ -245,10 +248,10 @@ CREATE TYPE "PS"."udtExtractPatientLifestyle" AS (
     "RACF"                 boolean,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractPregnancy (FullStreamingPregnancyRecord.cs)
-CREATE TYPE "PS"."udtExtractPregnancy" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPregnancy" AS (
     "PatientID"            integer,
     "PregnancyID"          integer,
     "EDC"                  timestamp,
@@ -259,10 +262,10 @@ CREATE TYPE "PS"."udtExtractPregnancy" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractPrescription (FullStreamingPrescriptionRecord.cs)
-CREATE TYPE "PS"."udtExtractPrescription" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPrescription" AS (
     "PrescriptionID"       integer,
     "PatientID"            integer,
     "StaffID"              integer,
@@ -281,10 +284,10 @@ CREATE TYPE "PS"."udtExtractPrescription" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractVisitReason (FullStreamingVisitReasonRecord.cs)
-CREATE TYPE "PS"."udtExtractVisitReason" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractVisitReason" AS (
     "PatientID"            integer,
     "VisitReasonID"        integer,
     "StaffID"              integer,
@@ -296,10 +299,10 @@ CREATE TYPE "PS"."udtExtractVisitReason" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractPapSmear (FullStreamingPapSmearRecord.cs)
-CREATE TYPE "PS"."udtExtractPapSmear" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractPapSmear" AS (
     "PatientID"            integer,
     "PapSmearID"           integer,
     "StaffID"              integer,
@@ -311,10 +314,10 @@ CREATE TYPE "PS"."udtExtractPapSmear" AS (
     "Created"              timestamp,
     "Updated"              timestamp,
     "OptOut"               boolean
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- udtExtractBirth (FullStreamingBirthRecord.cs)
-CREATE TYPE "PS"."udtExtractBirth" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtExtractBirth" AS (
     "BirthID"              integer,
     "PatientID"            integer,
     "PregnancyID"          integer,
@@ -323,12 +326,12 @@ CREATE TYPE "PS"."udtExtractBirth" AS (
     "BPRecordStatus"       integer,
     "Created"              timestamp,
     "Updated"              timestamp
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- PS.udtPatientID (FullStreamingPatientIDRecord.cs)
-CREATE TYPE "PS"."udtPatientID" AS (
+DO $$ BEGIN CREATE TYPE "PS"."udtPatientID" AS (
     "PatientID"            integer
-);
+); EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 
 -- ---------------------------------------------------------------------------------------------
 -- Extracted records, one table per record type (PS.Patient and PS.Staff are in 000_core.sql).
@@ -339,7 +342,7 @@ CREATE TYPE "PS"."udtPatientID" AS (
 -- them: remapped to the platform IDs when the code found a mapping, otherwise as extracted.
 -- ---------------------------------------------------------------------------------------------
 
-CREATE TABLE "PS"."PathologyRequest" (
+CREATE TABLE IF NOT EXISTS "PS"."PathologyRequest" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientID"            integer,
@@ -355,7 +358,7 @@ CREATE TABLE "PS"."PathologyRequest" (
     UNIQUE ("PracticeID", "PathologyRequestID")
 );
 
-CREATE TABLE "PS"."PatientVisit" (
+CREATE TABLE IF NOT EXISTS "PS"."PatientVisit" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientVisitID"       integer,
@@ -371,7 +374,7 @@ CREATE TABLE "PS"."PatientVisit" (
     UNIQUE ("PracticeID", "PatientVisitID")
 );
 
-CREATE TABLE "PS"."AllergicReaction" (
+CREATE TABLE IF NOT EXISTS "PS"."AllergicReaction" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientID"            integer,
@@ -388,7 +391,7 @@ CREATE TABLE "PS"."AllergicReaction" (
     UNIQUE ("PracticeID", "AllergicReactionID")
 );
 
-CREATE TABLE "PS"."AppointmentDate" (
+CREATE TABLE IF NOT EXISTS "PS"."AppointmentDate" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "AppointmentDateID"    integer,
@@ -405,7 +408,7 @@ CREATE TABLE "PS"."AppointmentDate" (
     UNIQUE ("PracticeID", "AppointmentDateID")
 );
 
-CREATE TABLE "PS"."ClinicalHistory" (
+CREATE TABLE IF NOT EXISTS "PS"."ClinicalHistory" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "ClinicalHistoryID"    integer,
@@ -425,7 +428,7 @@ CREATE TABLE "PS"."ClinicalHistory" (
     UNIQUE ("PracticeID", "ClinicalHistoryID")
 );
 
-CREATE TABLE "PS"."Consultation" (
+CREATE TABLE IF NOT EXISTS "PS"."Consultation" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "ConsultationID"       integer,
@@ -439,7 +442,7 @@ CREATE TABLE "PS"."Consultation" (
     UNIQUE ("PracticeID", "ConsultationID")
 );
 
-CREATE TABLE "PS"."Document" (
+CREATE TABLE IF NOT EXISTS "PS"."Document" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientID"            integer,
@@ -458,7 +461,7 @@ CREATE TABLE "PS"."Document" (
     UNIQUE ("PracticeID", "DocumentID")
 );
 
-CREATE TABLE "PS"."Immunisation" (
+CREATE TABLE IF NOT EXISTS "PS"."Immunisation" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "ImmunisationID"       integer,
@@ -473,7 +476,7 @@ CREATE TABLE "PS"."Immunisation" (
     UNIQUE ("PracticeID", "ImmunisationID")
 );
 
-CREATE TABLE "PS"."MBSBilledRecord" (
+CREATE TABLE IF NOT EXISTS "PS"."MBSBilledRecord" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "MBSBilledRecordID"    integer,
@@ -488,7 +491,7 @@ CREATE TABLE "PS"."MBSBilledRecord" (
     UNIQUE ("PracticeID", "MBSBilledRecordID")
 );
 
-CREATE TABLE "PS"."Medication" (
+CREATE TABLE IF NOT EXISTS "PS"."Medication" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "MedicationID"         integer,
@@ -517,7 +520,7 @@ CREATE TABLE "PS"."Medication" (
     UNIQUE ("PracticeID", "MedicationID")
 );
 
-CREATE TABLE "PS"."Observation" (
+CREATE TABLE IF NOT EXISTS "PS"."Observation" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "ObservationID"        integer,
@@ -534,7 +537,7 @@ CREATE TABLE "PS"."Observation" (
     UNIQUE ("PracticeID", "ObservationID")
 );
 
-CREATE TABLE "PS"."PathologyResult" (
+CREATE TABLE IF NOT EXISTS "PS"."PathologyResult" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PathologyResultID"    integer,
@@ -553,7 +556,7 @@ CREATE TABLE "PS"."PathologyResult" (
     UNIQUE ("PracticeID", "PathologyResultID")
 );
 
-CREATE TABLE "PS"."PatientLifestyle" (
+CREATE TABLE IF NOT EXISTS "PS"."PatientLifestyle" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientLifestyleID"   integer,
@@ -574,7 +577,7 @@ CREATE TABLE "PS"."PatientLifestyle" (
     UNIQUE ("PracticeID", "PatientLifestyleID")
 );
 
-CREATE TABLE "PS"."Pregnancy" (
+CREATE TABLE IF NOT EXISTS "PS"."Pregnancy" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientID"            integer,
@@ -590,7 +593,7 @@ CREATE TABLE "PS"."Pregnancy" (
     UNIQUE ("PracticeID", "PregnancyID")
 );
 
-CREATE TABLE "PS"."Prescription" (
+CREATE TABLE IF NOT EXISTS "PS"."Prescription" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PrescriptionID"       integer,
@@ -614,7 +617,7 @@ CREATE TABLE "PS"."Prescription" (
     UNIQUE ("PracticeID", "PrescriptionID")
 );
 
-CREATE TABLE "PS"."VisitReason" (
+CREATE TABLE IF NOT EXISTS "PS"."VisitReason" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientID"            integer,
@@ -631,7 +634,7 @@ CREATE TABLE "PS"."VisitReason" (
     UNIQUE ("PracticeID", "VisitReasonID")
 );
 
-CREATE TABLE "PS"."PapSmear" (
+CREATE TABLE IF NOT EXISTS "PS"."PapSmear" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "PatientID"            integer,
@@ -648,7 +651,7 @@ CREATE TABLE "PS"."PapSmear" (
     UNIQUE ("PracticeID", "PapSmearID")
 );
 
-CREATE TABLE "PS"."Birth" (
+CREATE TABLE IF NOT EXISTS "PS"."Birth" (
     "ID"                   serial PRIMARY KEY,
     "PracticeID"           integer NOT NULL,
     "BirthID"              integer,
@@ -664,7 +667,7 @@ CREATE TABLE "PS"."Birth" (
 
 -- Every extracted record with its type, practice, platform ID and original (extracted) ID.
 -- Used for the maximum ID and the current record count of a type.
-CREATE VIEW "PS"."vwExtractedRecord" AS
+CREATE OR REPLACE VIEW "PS"."vwExtractedRecord" AS
 SELECT 1  AS "ExtractionTableID", "PracticeID", "ID", "PatientID" AS "OriginalID" FROM "PS"."Patient"
 UNION ALL
 SELECT 2  AS "ExtractionTableID", "PracticeID", "ID", "StaffID" AS "OriginalID" FROM "PS"."Staff"
@@ -712,7 +715,7 @@ SELECT 20 AS "ExtractionTableID", "PracticeID", "ID", "BirthID" AS "OriginalID" 
 -- mapping the code reads return one row per stored record: (Original<X>ID, New<X>ID).
 -- ---------------------------------------------------------------------------------------------
 
-CREATE FUNCTION "API"."CreatePatients"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePatients"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS TABLE("OriginalPatientID" integer, "NewPatientID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -741,7 +744,7 @@ WITH stored AS (
 SELECT stored."PatientID", stored."ID" FROM stored;
 $$;
 
-CREATE FUNCTION "API"."CreateStaffMembers"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateStaffMembers"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS TABLE("OriginalStaffID" integer, "NewStaffID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -763,7 +766,7 @@ WITH stored AS (
 SELECT stored."StaffID", stored."ID" FROM stored;
 $$;
 
-CREATE FUNCTION "API"."CreatePathologyRequests"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePathologyRequests"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS TABLE("OriginalPathologyRequestID" integer, "NewPathologyRequestID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -787,7 +790,7 @@ WITH stored AS (
 SELECT stored."PathologyRequestID", stored."ID" FROM stored;
 $$;
 
-CREATE FUNCTION "API"."CreatePatientVisits"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePatientVisits"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS TABLE("OriginalPatientVisitID" integer, "NewPatientVisitID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -811,7 +814,7 @@ WITH stored AS (
 SELECT stored."PatientVisitID", stored."ID" FROM stored;
 $$;
 
-CREATE FUNCTION "API"."CreateAllergicReactions"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateAllergicReactions"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."AllergicReaction" ("PracticeID", "PatientID", "AllergicReactionID", "StaffID", "AllergyType", "AllergicTo", "Reaction", "Severity", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -832,7 +835,7 @@ ON CONFLICT ("PracticeID", "AllergicReactionID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateAppointmentDates"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateAppointmentDates"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."AppointmentDate" ("PracticeID", "AppointmentDateID", "PatientID", "StaffID", "AppointmentDate", "MDFlag", "BPAppointmentCode", "Location", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -853,7 +856,7 @@ ON CONFLICT ("PracticeID", "AppointmentDateID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateClinicalHistories"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateClinicalHistories"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."ClinicalHistory" ("PracticeID", "ClinicalHistoryID", "PatientID", "StaffID", "YearTranspired", "MDDocle", "BPTermID", "Reason", "ProvisionalDiagnosis", "MDActive", "BPStatusCode", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -877,7 +880,7 @@ ON CONFLICT ("PracticeID", "ClinicalHistoryID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateConsultations"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateConsultations"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Consultation" ("PracticeID", "ConsultationID", "PatientID", "StaffID", "MDStatusCode", "BPRecordStatus", "Date", "Created", "Updated")
@@ -895,7 +898,7 @@ ON CONFLICT ("PracticeID", "ConsultationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateDocuments"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateDocuments"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Document" ("PracticeID", "PatientID", "DocumentID", "Category", "DateReceived", "MDStatusCode", "BPRecordStatus", "DocumentFrom", "MDNotation", "BPNotation", "CheckedByID", "CheckedDate", "Created", "Updated")
@@ -918,7 +921,7 @@ ON CONFLICT ("PracticeID", "DocumentID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateImmunisations"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateImmunisations"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Immunisation" ("PracticeID", "ImmunisationID", "PatientID", "StaffID", "ImmunisationDate", "VaccineName", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -937,7 +940,7 @@ ON CONFLICT ("PracticeID", "ImmunisationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateMBSBilledRecords"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateMBSBilledRecords"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."MBSBilledRecord" ("PracticeID", "MBSBilledRecordID", "PatientVisitID", "Date", "MBSItem", "Cancelled", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -956,7 +959,7 @@ ON CONFLICT ("PracticeID", "MBSBilledRecordID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateMedications"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateMedications"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Medication" ("PracticeID", "MedicationID", "PatientID", "StaffID", "DrugNumber", "Dose", "Quantity", "Repeats", "FirstDate", "LastDate", "CeasedDate", "MDDrugStatus", "BPDrugStatus", "MDFrequency", "BPFrequency", "MDRoute", "BPRoute", "MDDocle", "BPTermID", "Reason", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -989,7 +992,7 @@ ON CONFLICT ("PracticeID", "MedicationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateObservations"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateObservations"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Observation" ("PracticeID", "ObservationID", "PatientID", "StaffID", "Type", "Measurement", "Date", "MDAction", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1010,7 +1013,7 @@ ON CONFLICT ("PracticeID", "ObservationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreatePathologyResults"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePathologyResults"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."PathologyResult" ("PracticeID", "PathologyResultID", "PathologyRequestID", "Date", "LOINC", "Resultname", "Result", "Units", "Range", "AbnormalFlag", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1033,7 +1036,7 @@ ON CONFLICT ("PracticeID", "PathologyResultID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreatePatientLifestyles"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePatientLifestyles"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."PatientLifestyle" ("PracticeID", "PatientLifestyleID", "PatientID", "MDAllergyStatus", "BPAllergyStatus", "MDSmokingStatus", "BPSmokingStatus", "MDAlcoholStatus", "BPAlcoholStatus", "AuditC", "MDStatusCode", "BPRecordStatus", "LivesAlone", "RACF", "Created", "Updated")
@@ -1058,7 +1061,7 @@ ON CONFLICT ("PracticeID", "PatientLifestyleID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreatePregnancies"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePregnancies"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS TABLE("OriginalPregnancyID" integer, "NewPregnancyID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -1082,7 +1085,7 @@ WITH stored AS (
 SELECT stored."PregnancyID", stored."ID" FROM stored;
 $$;
 
-CREATE FUNCTION "API"."CreatePrescriptions"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePrescriptions"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Prescription" ("PracticeID", "PrescriptionID", "PatientID", "StaffID", "DrugNumber", "DrugName", "Strength", "Dose", "MDFrequency", "BPFrequency", "MDRoute", "BPRoute", "Quantity", "Repeats", "Date", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1110,7 +1113,7 @@ ON CONFLICT ("PracticeID", "PrescriptionID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreateVisitReasons"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateVisitReasons"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."VisitReason" ("PracticeID", "PatientID", "VisitReasonID", "StaffID", "VisitDate", "MDDocle", "BPTermID", "Reason", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1131,7 +1134,7 @@ ON CONFLICT ("PracticeID", "VisitReasonID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE FUNCTION "API"."CreatePapSmears"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePapSmears"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."PapSmear" ("PracticeID", "PatientID", "PapSmearID", "StaffID", "PapDate", "MDPapCode", "BPPapCode", "HPV", "EndOcx", "Created", "Updated", "OptOut")
@@ -1152,7 +1155,7 @@ ON CONFLICT ("PracticeID", "PapSmearID") DO UPDATE SET
         "OptOut" = EXCLUDED."OptOut";
 $$;
 
-CREATE FUNCTION "API"."CreateBirths"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateBirths"("PracticeID" integer, "ImportTable" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Birth" ("PracticeID", "BirthID", "PatientID", "PregnancyID", "Weight", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1173,7 +1176,7 @@ $$;
 -- Record counts per practice and type: the counts the extractor reported at the start
 -- ([API].[CreatePracticeRecordCounts]) and the number stored here ([API].[UpdatePracticeRecordCount]).
 -- ---------------------------------------------------------------------------------------------
-CREATE TABLE "API"."PracticeRecordCount" (
+CREATE TABLE IF NOT EXISTS "API"."PracticeRecordCount" (
     "PracticeID"         integer NOT NULL,
     "ExtractionTableID"  integer NOT NULL,
     "InitialRecordCount" integer,
@@ -1184,7 +1187,7 @@ CREATE TABLE "API"."PracticeRecordCount" (
 
 -- EXEC [API].[CreatePracticeRecordCounts] @PracticeID, @PatientCount, @StaffCount, ... @BirthCount
 -- (19 counts; there is none for appointment dates).
-CREATE FUNCTION "API"."CreatePracticeRecordCounts"(
+CREATE OR REPLACE FUNCTION "API"."CreatePracticeRecordCounts"(
     "PracticeID" integer,
     "PatientCount" integer,
     "StaffCount" integer,
@@ -1236,7 +1239,7 @@ $$;
 
 -- EXEC [API].[UpdatePracticeRecordCount] @PracticeID, @ExtractionTableID: stores how many records
 -- of that type the practice now has here.
-CREATE FUNCTION "API"."UpdatePracticeRecordCount"("PracticeID" integer, "ExtractionTableID" integer)
+CREATE OR REPLACE FUNCTION "API"."UpdatePracticeRecordCount"("PracticeID" integer, "ExtractionTableID" integer)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "API"."PracticeRecordCount" ("PracticeID", "ExtractionTableID", "CurrentRecordCount", "UpdatedDate")
@@ -1255,7 +1258,7 @@ $$;
 -- EXEC [API].[GetMaximumIDForTableByPractice] @PracticeID, @ExtractionTableID, @MaxID OUT: the
 -- highest extracted (original) ID stored for the practice and type, 0 when there is none (the
 -- code int.Parses the output value).
-CREATE FUNCTION "API"."GetMaximumIDForTableByPractice"("PracticeID" integer, "ExtractionTableID" integer, OUT "MaxID" integer)
+CREATE OR REPLACE FUNCTION "API"."GetMaximumIDForTableByPractice"("PracticeID" integer, "ExtractionTableID" integer, OUT "MaxID" integer)
 LANGUAGE sql AS $$
 SELECT coalesce(max(e."OriginalID"), 0)
 FROM "PS"."vwExtractedRecord" e
@@ -1265,7 +1268,7 @@ $$;
 
 -- EXEC [API].[UpdatePracticeDetails] @PracticeID, @MaxPatientID: called on every ingestion, so it
 -- also records the time of the practice's last extraction.
-CREATE FUNCTION "API"."UpdatePracticeDetails"("PracticeID" integer, "MaxPatientID" integer)
+CREATE OR REPLACE FUNCTION "API"."UpdatePracticeDetails"("PracticeID" integer, "MaxPatientID" integer)
 RETURNS void
 LANGUAGE sql AS $$
 UPDATE "dbo"."Practice"
@@ -1281,7 +1284,7 @@ $$;
 -- @PracticeSoftware = 0 (PS.Patient.OptOut). Keeping the two apart means an extraction does not
 -- undo an opt-out made through the web client.
 -- ---------------------------------------------------------------------------------------------
-CREATE FUNCTION "API"."SetPatientOptOutStatus"("EID" varchar, "PracticeID" integer, "Status" boolean, "PracticeSoftware" boolean)
+CREATE OR REPLACE FUNCTION "API"."SetPatientOptOutStatus"("EID" varchar, "PracticeID" integer, "Status" boolean, "PracticeSoftware" boolean)
 RETURNS void
 LANGUAGE sql AS $$
 UPDATE "PS"."Patient"
@@ -1296,7 +1299,7 @@ $$;
 -- Durations arrive as SqlDbType.Time (C# TimeSpan); the parameters are interval, which accepts
 -- a time value too, and are stored as time.
 -- ---------------------------------------------------------------------------------------------
-CREATE TABLE "AUDIT"."PracticeExtractionTiming" (
+CREATE TABLE IF NOT EXISTS "AUDIT"."PracticeExtractionTiming" (
     "ID"                serial PRIMARY KEY,
     "PracticeID"        integer NOT NULL,
     "ExtractionTableID" integer NOT NULL,
@@ -1306,7 +1309,7 @@ CREATE TABLE "AUDIT"."PracticeExtractionTiming" (
 );
 
 -- EXEC [Audit].[CreatePracticeExtractionTiming] @PracticeID, @ExtractionTableID, @NumberOfRecords, @TimeTaken
-CREATE FUNCTION "AUDIT"."CreatePracticeExtractionTiming"("PracticeID" integer, "ExtractionTableID" integer, "NumberOfRecords" integer, "TimeTaken" interval)
+CREATE OR REPLACE FUNCTION "AUDIT"."CreatePracticeExtractionTiming"("PracticeID" integer, "ExtractionTableID" integer, "NumberOfRecords" integer, "TimeTaken" interval)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "AUDIT"."PracticeExtractionTiming" ("PracticeID", "ExtractionTableID", "NumberOfRecords", "TimeTaken")
@@ -1318,7 +1321,7 @@ $$;
 
 -- PayloadJson is '' unless the practice has AuditExtract set; Errors is the extractor's errors
 -- joined by ','.
-CREATE TABLE "AUDIT"."PracticeExtractionPayload" (
+CREATE TABLE IF NOT EXISTS "AUDIT"."PracticeExtractionPayload" (
     "ID"                          serial PRIMARY KEY,
     "PracticeID"                  integer NOT NULL,
     "ExtractionDate"              timestamp NOT NULL DEFAULT now(),
@@ -1343,7 +1346,7 @@ CREATE TABLE "AUDIT"."PracticeExtractionPayload" (
 -- @ExtractPollingPeriod, @ExtractRecordCount, @LocalDatabaseProcessingTime, @ExtractionProcessingTime,
 -- @CompressionTime, @TransferTime, @DecompressionTime, @NumberOfRecordsExtracted, @ProcessingTime,
 -- @APITotalTime, @NumberOfRecordsProcessed, @CompressedSize, @UnCompressedSize
-CREATE FUNCTION "AUDIT"."CreatePracticeExtractionPayload"(
+CREATE OR REPLACE FUNCTION "AUDIT"."CreatePracticeExtractionPayload"(
     "PracticeID" integer,
     "PayloadJson" text,
     "Errors" text,
@@ -1390,7 +1393,7 @@ $$;
 -- Risk grouping (ACG) trigger: patients whose medications, visit reasons or clinical histories
 -- changed, waiting for the next ACG run. One row per practice and patient.
 -- ---------------------------------------------------------------------------------------------
-CREATE TABLE "API"."ACGTriggerDetail" (
+CREATE TABLE IF NOT EXISTS "API"."ACGTriggerDetail" (
     "ID"          serial PRIMARY KEY,
     "PracticeID"  integer NOT NULL,
     "PatientID"   integer NOT NULL,
@@ -1399,7 +1402,7 @@ CREATE TABLE "API"."ACGTriggerDetail" (
 );
 
 -- API.CreateACGTriggerPatientRecords (CommandType.StoredProcedure): @PracticeID, @PatientIDs PS.udtPatientID.
-CREATE FUNCTION "API"."CreateACGTriggerPatientRecords"("PracticeID" integer, "PatientIDs" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateACGTriggerPatientRecords"("PracticeID" integer, "PatientIDs" jsonb)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "API"."ACGTriggerDetail" ("PracticeID", "PatientID")
@@ -1413,7 +1416,7 @@ $$;
 -- ---------------------------------------------------------------------------------------------
 
 -- [API].[DeleteAppointmentDatesForPractice] (CommandType.StoredProcedure): @PracticeID.
-CREATE FUNCTION "API"."DeleteAppointmentDatesForPractice"("PracticeID" integer)
+CREATE OR REPLACE FUNCTION "API"."DeleteAppointmentDatesForPractice"("PracticeID" integer)
 RETURNS void
 LANGUAGE sql AS $$
 DELETE FROM "PS"."AppointmentDate"
@@ -1422,7 +1425,7 @@ $$;
 
 -- EXEC [AUDIT].[DeleteMBSBilledForPractice] @PracticeID, read by SqlQuery<int>: one int column,
 -- the number of MBS billed records deleted.
-CREATE FUNCTION "AUDIT"."DeleteMBSBilledForPractice"("PracticeID" integer)
+CREATE OR REPLACE FUNCTION "AUDIT"."DeleteMBSBilledForPractice"("PracticeID" integer)
 RETURNS TABLE("RecordsDeleted" integer)
 LANGUAGE sql AS $$
 WITH deleted AS (

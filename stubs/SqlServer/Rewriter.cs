@@ -43,7 +43,18 @@ sealed class Rewriter
     }
 
     /// <summary>T-SQL to PostgreSQL; <paramref name="param"/> turns a parameter name (without @) into `$n`.</summary>
-    public static string ToPostgres(string sql, Func<string, string> param) => new Rewriter(Tokenize(sql), param).Emit(0, int.MaxValue);
+    public static string ToPostgres(string sql, Func<string, string> param)
+    {
+        var toks = Tokenize(sql);
+        // `IF <condition> SELECT … ELSE SELECT …` (EF's database-existence check) becomes one CASE.
+        int select = toks.FindIndex(x => x.Is("SELECT")), otherwise = toks.FindIndex(x => x.Is("ELSE"));
+        if (toks.Count > 0 && toks[0].Is("IF") && select > 0 && otherwise > select)
+        {
+            string Part(int from, int to) => new Rewriter(toks.GetRange(from, to - from), param).Emit(0, int.MaxValue);
+            return $"SELECT CASE WHEN {Part(1, select)} THEN ({Part(select, otherwise)}) ELSE ({Part(otherwise + 1, toks.Count)}) END";
+        }
+        return new Rewriter(toks, param).Emit(0, int.MaxValue);
+    }
 
     public static List<Tok> Tokenize(string s)
     {
@@ -325,6 +336,11 @@ sealed class Rewriter
             else if (x.Kind == K.Quoted) o.Add("\"" + x.Text.Replace("\"", "\"\"") + "\"");
             else if (x.Kind == K.Str) o.Add("'" + x.Text.Replace("'", "''") + "'");
             else if (x.Kind == K.Param) o.Add(param(x.Text));
+            else if (x.Is("sys") && Next(i, ".") && i + 2 < to && t[i + 2].Is("databases"))
+            {
+                o.Add("(SELECT datname AS \"name\" FROM pg_catalog.pg_database) AS \"databases\"");
+                i += 2;
+            }
             else if (word == "TOP")
             {
                 if (Next(i, "(")) { int close = Match(i + 1); limit = Emit(i + 2, close); i = close; }
@@ -369,6 +385,7 @@ sealed class Rewriter
             case "GETDATE" or "SYSDATETIME": o.Add("LOCALTIMESTAMP"); return true;
             case "GETUTCDATE" or "SYSUTCDATETIME": o.Add("(now() AT TIME ZONE 'UTC')"); return true;
             case "NEWID": o.Add("gen_random_uuid()"); return true;
+            case "DB_ID": o.Add($"(SELECT CAST(oid AS int) FROM pg_catalog.pg_database WHERE datname ILIKE {A(0)})"); return true;
             case "SCOPE_IDENTITY": o.Add("lastval()"); return true;
             case "CHARINDEX": o.Add($"strpos(lower({A(1)}), lower({A(0)}))"); return true;
             case "SERVERPROPERTY":

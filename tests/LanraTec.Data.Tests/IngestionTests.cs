@@ -31,8 +31,14 @@ namespace LanraTec.Data.Tests
         public void BatchOfEveryTypeIsStoredRemappedCountedAndQueued()
         {
             int practiceId = NewPractice(MedicalDirectorID);
+            TestDb.Execute(TestDb.Api, "UPDATE [dbo].[Practice] SET [AuditExtract] = 1 WHERE [PracticeID] = @p0", practiceId);
             var model = FullBatch();
             model.Errors.Add("Extractor warning");
+            model.ExtractPollingPeriod = 15;
+            model.ExtractRecordCount = 500;
+            model.NumberOfRecords = 30;
+            model.LocalDatabaseProcessingTime = TimeSpan.FromSeconds(4);
+            model.ExtractProcessingTime = TimeSpan.FromSeconds(5);
             model.InitialRecordCounts = new ExtractInitialRecordCountModel { PatientCount = 2, MedicationCount = 9 };
 
             ExtractPayloadModel result;
@@ -77,13 +83,16 @@ namespace LanraTec.Data.Tests
             Assert.True((bool)TestDb.Scalar(TestDb.Api, "SELECT [ProvisionalDiagnosis] FROM [PS].[ClinicalHistory] WHERE [PracticeID] = @p0", practiceId));
 
             // One timing row per type with its record count; counts for every type but appointment dates.
-            Assert.Equal("1:2,2:2,3:1,4:2,5:1,6:1,7:1,8:2,9:1,10:1,11:2,12:2,13:1,14:2,15:1,16:1,17:1,18:1,19:1,20:2",
+            Assert.Equal("1|2,2|2,3|1,4|2,5|1,6|1,7|1,8|2,9|1,10|1,11|2,12|2,13|1,14|2,15|1,16|1,17|1,18|1,19|1,20|2",
                 Pairs("SELECT [ExtractionTableID], [NumberOfRecords] FROM [AUDIT].[PracticeExtractionTiming] WHERE [PracticeID] = @p0 ORDER BY [ExtractionTableID]", practiceId));
-            Assert.Equal("1:2,2:2,3:1,4:2,5:1,7:1,8:2,9:1,10:1,11:2,12:2,13:1,14:2,15:1,16:1,17:1,18:1,19:1,20:2",
+            Assert.Equal("1|2,2|2,3|1,4|2,5|1,7|1,8|2,9|1,10|1,11|2,12|2,13|1,14|2,15|1,16|1,17|1,18|1,19|1,20|2",
                 Pairs("SELECT [ExtractionTableID], [CurrentRecordCount] FROM [API].[PracticeRecordCount] WHERE [PracticeID] = @p0 ORDER BY [ExtractionTableID]", practiceId));
             Assert.Equal(9, (int)TestDb.Scalar(TestDb.Api, "SELECT [InitialRecordCount] FROM [API].[PracticeRecordCount] WHERE [PracticeID] = @p0 AND [ExtractionTableID] = 12", practiceId));
-            Assert.Equal("|Extractor warning|28|6|10", Pairs("SELECT [PayloadJson], [Errors], [NumberOfRecordsProcessed], [CompressedSize], [UnCompressedSize] FROM [AUDIT].[PracticeExtractionPayload] WHERE [PracticeID] = @p0", practiceId).Replace(':', '|'));
-            Assert.Equal("2", Pairs("SELECT COUNT(*) FROM [API].[ACGTriggerDetail] WHERE [PracticeID] = @p0", practiceId));
+            Assert.Equal("zipped|Extractor warning|15|500|00:00:04|00:00:05|00:00:01|00:00:02|00:00:03|30|28|6|10", Pairs(
+                "SELECT [PayloadJson], [Errors], [ExtractPollingPeriod], [ExtractRecordCount], [LocalDatabaseProcessingTime], [ExtractionProcessingTime], [CompressionTime], " +
+                "[TransferTime], [DecompressionTime], [NumberOfRecordsExtracted], [NumberOfRecordsProcessed], [CompressedSize], [UnCompressedSize] " +
+                "FROM [AUDIT].[PracticeExtractionPayload] WHERE [PracticeID] = @p0", practiceId));
+            Assert.Equal(p1 + "," + p2, Pairs("SELECT [PatientID] FROM [API].[ACGTriggerDetail] WHERE [PracticeID] = @p0 ORDER BY [PatientID]", practiceId));
 
             var expected = new[]
             {
@@ -94,6 +103,146 @@ namespace LanraTec.Data.Tests
                 "UpdatePatientFromPatientVisit " + p2,
             };
             Assert.Equal(expected.OrderBy(m => m, StringComparer.Ordinal), TakeMessages(practiceId, new[] { p1, p2 }, expected.Length).OrderBy(m => m, StringComparer.Ordinal));
+        }
+
+        [Fact]
+        public void TypesAbsentFromTheBatchKeepTheirCheckpointFromTheDatabase()
+        {
+            int practiceId = NewPractice(BestPracticeID);
+            var first = EmptyBatch();
+            first.Staff.Add(new ExtractStaffModel { ID = 7, Created = Created });
+            first.Staff.Add(new ExtractStaffModel { ID = 8, Created = Created });
+            first.Immunisations.Add(new ExtractImmunisationModel { ID = 83, PatientID = 1, StaffID = 7, Created = Created });
+            var second = EmptyBatch();
+            second.Staff.Add(new ExtractStaffModel { ID = 9, Created = Created });
+
+            using (var api = new ApiContext())
+            {
+                api.InsertExtractedData(first, practiceId, 0, "", "", TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, DateTime.Now);
+                var result = api.InsertExtractedData(second, practiceId, 40, "", "", TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, DateTime.Now);
+
+                Assert.Equal(40, result.LastPatientID);
+                Assert.Equal(9, result.LastStaffID);
+                Assert.Equal(83, result.LastImmunisationID);
+                Assert.Equal(0, result.LastMedicationID);
+                Assert.Equal(40, (int)TestDb.Scalar(TestDb.Api, "SELECT [MaxPatientID] FROM [dbo].[Practice] WHERE [PracticeID] = @p0", practiceId));
+            }
+        }
+
+        [Fact]
+        public void PayloadBodyIsStoredOnlyForAuditedPracticesButItsSizesAlways()
+        {
+            int practiceId = NewPractice(BestPracticeID);
+            using (var api = new ApiContext())
+            {
+                api.InsertExtractedData(EmptyBatch(), practiceId, 0, "zipped", "{\"json\":1}", TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, DateTime.Now);
+            }
+            Assert.Equal("||6|10", Pairs("SELECT [PayloadJson], [Errors], [CompressedSize], [UnCompressedSize] FROM [AUDIT].[PracticeExtractionPayload] WHERE [PracticeID] = @p0", practiceId));
+        }
+
+        [Fact]
+        public void UnknownOrDeletedPracticeIsRefusedBeforeAnythingIsStored()
+        {
+            int deleted = NewPractice(BestPracticeID);
+            TestDb.Execute(TestDb.Api, "UPDATE [dbo].[Practice] SET [IsDeleted] = 1 WHERE [PracticeID] = @p0", deleted);
+            int unknown = int.MaxValue - TestDb.Unique();
+
+            using (var api = new ApiContext())
+            {
+                foreach (int practiceId in new[] { unknown, deleted })
+                {
+                    var batch = EmptyBatch();
+                    batch.Patients.Add(new ExtractPatientModel { ID = 1, EID = "E1", Created = Created });
+                    var error = Assert.Throws<Exception>(() => api.InsertExtractedData(batch, practiceId, 1, "", "", TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, DateTime.Now));
+                    Assert.Contains("Practice not found or not active for ID " + practiceId, error.Message);
+                    Assert.Equal(0, (int)TestDb.Scalar(TestDb.Api, "SELECT COUNT(*) FROM [PS].[Patient] WHERE [PracticeID] = @p0", practiceId));
+                }
+            }
+        }
+
+        [Fact]
+        public void ErrorsAreCollectedPerTypeWhileTheOtherTypesAreStored()
+        {
+            int practiceId = NewPractice(BestPracticeID);
+            var batch = EmptyBatch();
+            batch.Patients.Add(new ExtractPatientModel { ID = 1, EID = "E1", Created = Created });
+            batch.Staff.Add(new ExtractStaffModel { ID = 7, Created = Created });
+            batch.Medications.Add(new ExtractMedicationModel { ID = 111, PatientID = 99, StaffID = 7, Created = Created });
+            // A date before 1753 does not fit SqlDbType.DateTime: the observations' call fails.
+            batch.Observations.Add(new ExtractObservationModel { ID = 121, PatientID = 1, StaffID = 7, Type = "BP", Created = DateTime.MinValue });
+
+            ExtractPayloadModel result;
+            using (var api = new ApiContext())
+            {
+                result = api.InsertExtractedData(batch, practiceId, 1, "", "", TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, DateTime.Now);
+            }
+
+            var lines = result.Message.Split('\n');
+            Assert.StartsWith("Inserted 3 records in ", lines[0]);
+            Assert.Equal("ProcessExtractedMedicationsViaBulkInsert - could not find a patient with id 99", lines[1]);
+            Assert.StartsWith("ProcessExtractedObservationsViaBulkInsert: Error occurred - ", lines[2]);
+            Assert.Equal(111, result.LastMedicationID);
+            Assert.Equal(0, result.LastObservationID);
+            // The medication is stored with the IDs it was extracted with; the observation not at all.
+            Assert.Equal(99, Stored(practiceId, "Medication", "MedicationID", 111, "PatientID"));
+            Assert.Equal(7, Stored(practiceId, "Medication", "MedicationID", 111, "StaffID"));
+            Assert.Equal(0, (int)TestDb.Scalar(TestDb.Api, "SELECT COUNT(*) FROM [PS].[Observation] WHERE [PracticeID] = @p0", practiceId));
+        }
+
+        [Fact]
+        public void FollowUpsDependOnTheTypesStoredAndTheAllergyMessagesOnThePackage()
+        {
+            int practiceId = NewPractice(BestPracticeID);
+            var batch = EmptyBatch();
+            batch.Patients.Add(new ExtractPatientModel { ID = 1, EID = "E1", Created = Created });
+            batch.Staff.Add(new ExtractStaffModel { ID = 7, Created = Created });
+            batch.AllergicReactions.Add(new ExtractAllergicReactionModel { ID = 31, PatientID = 1, StaffID = 7, Created = Created });
+            batch.Consultations.Add(new ExtractConsultationModel { ID = 61, PatientID = 1, StaffID = 7, Created = Created });
+            batch.Observations.Add(new ExtractObservationModel { ID = 121, PatientID = 1, StaffID = 7, Created = Created });
+
+            using (var api = new ApiContext())
+            {
+                api.InsertExtractedData(batch, practiceId, 1, "", "", TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, DateTime.Now);
+            }
+
+            // Observations recalculate alerts but do not trigger risk grouping; a Best Practice
+            // practice queues no allergy messages.
+            int p1 = Stored(practiceId, "Patient", "PatientID", 1, "ID");
+            var expected = new[] { "UpdateAlerts " + practiceId + "," + p1, "UpdatePatientFromConsultation " + p1 };
+            Assert.Equal(expected, TakeMessages(practiceId, new[] { p1 }, expected.Length).OrderBy(m => m, StringComparer.Ordinal));
+            Assert.Equal(0, (int)TestDb.Scalar(TestDb.Api, "SELECT COUNT(*) FROM [API].[ACGTriggerDetail] WHERE [PracticeID] = @p0", practiceId));
+        }
+
+        [Fact]
+        public void PerPracticeDeletesLeaveOtherPracticesRows()
+        {
+            int practiceId = NewPractice(BestPracticeID), other = NewPractice(BestPracticeID);
+            TestDb.Execute(TestDb.Api, "INSERT INTO [PS].[AppointmentDate] ([PracticeID], [AppointmentDateID]) VALUES (@p0, 41), (@p0, 42), (@p1, 41)", practiceId, other);
+            TestDb.Execute(TestDb.Api, "INSERT INTO [PS].[MBSBilledRecord] ([PracticeID], [MBSBilledRecordID]) VALUES (@p0, 101), (@p0, 102), (@p1, 101)", practiceId, other);
+
+            using (var api = new ApiContext())
+            {
+                api.DeleteAppointmentDatesForPractice(practiceId);
+                Assert.Equal(2, api.DeleteMBSBilledForPractice(practiceId));
+                Assert.Equal(0, api.DeleteMBSBilledForPractice(practiceId));
+            }
+
+            Assert.Equal("0|0|1|1", Pairs("SELECT (SELECT COUNT(*) FROM [PS].[AppointmentDate] WHERE [PracticeID] = @p0), (SELECT COUNT(*) FROM [PS].[MBSBilledRecord] WHERE [PracticeID] = @p0), " +
+                "(SELECT COUNT(*) FROM [PS].[AppointmentDate] WHERE [PracticeID] = @p1), (SELECT COUNT(*) FROM [PS].[MBSBilledRecord] WHERE [PracticeID] = @p1)", practiceId, other));
+        }
+
+        private static ExtractModel EmptyBatch()
+        {
+            return new ExtractModel
+            {
+                Patients = new List<ExtractPatientModel>(), Staff = new List<ExtractStaffModel>(), AllergicReactions = new List<ExtractAllergicReactionModel>(),
+                AppointmentDates = new List<ExtractAppointmentDateModel>(), ClinicalHistories = new List<ExtractClinicalHistoryModel>(),
+                Consultations = new List<ExtractConsultationModel>(), Documents = new List<ExtractDocumentModel>(), Immunisations = new List<ExtractImmunisationModel>(),
+                PatientVisits = new List<ExtractPatientVisitModel>(), MBSBilledRecords = new List<ExtractMBSBilledRecordModel>(), Medications = new List<ExtractMedicationModel>(),
+                Observations = new List<ExtractObservationModel>(), PathologyRequests = new List<ExtractPathologyRequestModel>(), PathologyResults = new List<ExtractPathologyResultModel>(),
+                PatientLifestyleRecords = new List<ExtractPatientLifestyleModel>(), Pregnancy = new List<ExtractPregnancyModel>(), Prescription = new List<ExtractPrescriptionModel>(),
+                VisitReasons = new List<ExtractVisitReasonModel>(), PapSmears = new List<ExtractPapSmearModel>(), Births = new List<ExtractBirthModel>(), Errors = new List<string>(),
+            };
         }
 
         /// <summary>Two patients (1, 2), two staff (7, 8) and rows of every other type referring to them.</summary>
@@ -175,7 +324,7 @@ namespace LanraTec.Data.Tests
                 "SELECT [" + column + "] FROM [PS].[" + table + "] WHERE [PracticeID] = @p0 AND [" + idColumn + "] = @p1", practiceId, extractedId));
         }
 
-        /// <summary>The rows of a query as "a:b,c:d".</summary>
+        /// <summary>The rows of a query as "a|b,c|d".</summary>
         private static string Pairs(string sql, params object[] values)
         {
             var rows = new List<string>();
@@ -191,7 +340,7 @@ namespace LanraTec.Data.Tests
                 {
                     while (reader.Read())
                     {
-                        rows.Add(string.Join(":", Enumerable.Range(0, reader.FieldCount).Select(c => Convert.ToString(reader.GetValue(c)))));
+                        rows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(c => Convert.ToString(reader.GetValue(c)))));
                     }
                 }
             }

@@ -234,7 +234,7 @@ namespace LanraTec.Data.Tests
         /// <summary>Content of the report for the practice (practice-wide when gp is null); returns its id.</summary>
         private static int NewContent(int practiceId, int reportId, int? gp, string content)
         {
-            TestDb.Execute(TestDb.Api, "INSERT INTO [Reports].[ReportData] ([PracticeID], [ReportID], [GPID], [ReportContent]) VALUES (@p0, @p1, @p2, @p3)", practiceId, reportId, gp, content);
+            TestDb.Execute(TestDb.Api, "INSERT INTO [Reports].[ReportData] ([PracticeID], [ReportID], [GPID], [ReportContent]) VALUES (@p0, @p1, CAST(@p2 AS int), @p3)", practiceId, reportId, gp, content);
             return Convert.ToInt32(TestDb.Scalar(TestDb.Api, "SELECT MAX([ID]) FROM [Reports].[ReportData] WHERE [PracticeID] = @p0 AND [ReportID] = @p1", practiceId, reportId));
         }
 

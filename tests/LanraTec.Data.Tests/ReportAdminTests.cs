@@ -26,7 +26,7 @@ namespace LanraTec.Data.Tests
             using (var api = new ApiContext())
             {
                 int typeId = NewReportType(api);
-                string title = "Report " + TestDb.Unique();
+                string title = Name("Report");
                 api.CreateReport(new ReportModel
                 {
                     Title = title,
@@ -72,7 +72,7 @@ namespace LanraTec.Data.Tests
         {
             using (var api = new ApiContext())
             {
-                string type = "Type " + TestDb.Unique();
+                string type = Name("Type");
                 api.CreateReportType(new ReportTypeModel { Type = type }, "tester");
 
                 var listed = Assert.Single(api.GetReportTypes(type));
@@ -99,10 +99,10 @@ namespace LanraTec.Data.Tests
             using (var api = new ApiContext())
             {
                 int reportId = NewReport(api);
-                string classification = "Immunisation class " + TestDb.Unique();
+                string classification = Name("Immunisation class");
                 api.CreateReportImmunisationClassification(new ReportImmunisationClassificationModel { Classification = classification });
                 int classId = Assert.Single(api.GetReportImmunisationClassification(classification)).GCPHNID;
-                string typeName = "Vaccine " + TestDb.Unique();
+                string typeName = Name("Vaccine");
 
                 api.CreateReportImmunisation(new ReportImmunisationModel { ReportID = reportId, ImmunisationClassificationID = classId, TypeName = typeName });
 
@@ -125,7 +125,7 @@ namespace LanraTec.Data.Tests
         {
             using (var api = new ApiContext())
             {
-                string classification = "Drug class " + TestDb.Unique();
+                string classification = Name("Drug class");
                 api.CreateReportDrugClassification(new ReportDrugClassificationModel { Classification = classification });
 
                 var listed = Assert.Single(api.GetReportDrugClassification(classification));
@@ -149,10 +149,10 @@ namespace LanraTec.Data.Tests
         {
             using (var api = new ApiContext())
             {
-                string firstName = "Keyword " + TestDb.Unique();
+                string firstName = Name("Keyword");
                 int first = NewKeyword(api, firstName);
-                int second = NewKeyword(api, "Keyword " + TestDb.Unique());
-                string title = "Keyword report " + TestDb.Unique();
+                int second = NewKeyword(api, Name("Keyword"));
+                string title = Name("Keyword report");
                 api.CreateReport(new ReportModel
                 {
                     Title = title,
@@ -180,7 +180,7 @@ namespace LanraTec.Data.Tests
             using (var api = new ApiContext())
             {
                 int reportId = NewReport(api);
-                string icpc = "Q" + TestDb.Unique();
+                string icpc = "Q" + TestDb.Unique() + "#";
                 TestDb.Execute(TestDb.Api, "INSERT INTO [Ref].[ICPCCode] ([TermID], [ICPC], [ICPCClassificationID], [CreatedBy], [CreatedDate]) VALUES (1, @p0, 1, 'test', @p1)", icpc, DateTime.Now);
                 api.CreateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = "Diagnosis class " + icpc });
                 int classId = Assert.Single(api.GetReportDiagnosisClassification("Diagnosis class " + icpc)).GCPHNID;
@@ -221,7 +221,7 @@ namespace LanraTec.Data.Tests
         {
             using (var api = new ApiContext())
             {
-                string classification = "Diagnosis class " + TestDb.Unique();
+                string classification = Name("Diagnosis class");
                 api.CreateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = classification });
 
                 var refused = Assert.Throws<SqlException>(() => api.UpdateReportDiagnosisClassification(new ReportDiagnosisClassificationModel { Classification = classification + " v2" }));
@@ -246,16 +246,22 @@ namespace LanraTec.Data.Tests
             }
         }
 
+        /// <summary>A name no other row holds, closed so that it is no prefix of another.</summary>
+        private static string Name(string prefix)
+        {
+            return prefix + " #" + TestDb.Unique() + "#";
+        }
+
         private static int NewReportType(ApiContext api)
         {
-            string type = "Type " + TestDb.Unique();
+            string type = Name("Type");
             api.CreateReportType(new ReportTypeModel { Type = type }, "tester");
             return api.GetReportTypes(type).Single().ID;
         }
 
         private static int NewReport(ApiContext api)
         {
-            string title = "Report " + TestDb.Unique();
+            string title = Name("Report");
             api.CreateReport(new ReportModel { Title = title, ReportTypeID = NewReportType(api), ReportPriorityID = 1, ReportGroupID = 1, ReportKeywords = new List<ReportKeywordModel>() }, "tester");
             return api.GetReports(title).Single().ID;
         }
