@@ -258,8 +258,8 @@ namespace LanraTec.Data.Tests
         private static int NewRule(string message, string recommendation, string name = null, string safetyMessage = null)
         {
             name = name ?? "Rule " + TestDb.Unique();
-            TestDb.Execute(TestDb.Api, "INSERT INTO [Ref].[AlertRule] ([RuleName], [AlertMessage], [AlertRecommendation], [MedicationSafetyNotificationMessage], [CreatedBy], [CreatedDate]) " +
-                "VALUES (@p0, @p1, @p2, @p3, 'tester', @p4)", name, message, recommendation, safetyMessage, DateTime.Now);
+            TestDb.Execute(TestDb.Api, "INSERT INTO [Ref].[AlertRule] ([RuleName], [AlertMessage], [AlertRecommendation], [MedicationSafetyNotificationMessage], [CreatedBy], [CreatedDate], [RuleFilterID]) " +
+                "VALUES (@p0, @p1, @p2, @p3, 'tester', @p4, (SELECT MIN([ID]) FROM [Ref].[AlertRuleFilter]))", name, message, recommendation, safetyMessage, DateTime.Now);
             return Convert.ToInt32(TestDb.Scalar(TestDb.Api, "SELECT [ID] FROM [Ref].[AlertRule] WHERE [RuleName] = @p0", name));
         }
 

@@ -350,7 +350,8 @@ namespace LanraTec.Data.Tests
         /// <summary>
         /// Takes this practice's messages off the web-job queue ("UpdateAlerts {practice},…", or a
         /// patient message naming one of its stored patients), waiting for the ones queued on
-        /// background tasks; others' messages are shown again at once.
+        /// background tasks; others' messages are shown again at once. Other runs scan the same
+        /// queue, so a message may be gone or held by them for a moment.
         /// </summary>
         private static List<string> TakeMessages(int practiceId, int[] patientIds, int expected)
         {
@@ -372,8 +373,9 @@ namespace LanraTec.Data.Tests
                             string text = message.AsString;
                             bool mine = text.StartsWith("UpdateAlerts " + practiceId + ",")
                                 || (text.StartsWith("UpdatePatientFrom") && ours.Contains(text.Substring(text.IndexOf(' '))));
-                            if (mine) { queue.DeleteMessage(message); taken.Add(text); }
-                            else { others.Add(message); }
+                            if (!mine) { others.Add(message); continue; }
+                            try { queue.DeleteMessage(message); taken.Add(text); }
+                            catch (StorageException) { } // received meanwhile by a scan of another run: seen again later
                         }
                     }
                 }
@@ -381,7 +383,8 @@ namespace LanraTec.Data.Tests
                 {
                     foreach (var message in others)
                     {
-                        queue.UpdateMessage(message, TimeSpan.Zero, MessageUpdateFields.Visibility);
+                        try { queue.UpdateMessage(message, TimeSpan.Zero, MessageUpdateFields.Visibility); }
+                        catch (StorageException) { } // taken by its owner meanwhile
                     }
                 }
                 if (taken.Count < expected) { Thread.Sleep(200); }
