@@ -258,7 +258,12 @@ namespace LanraTec.Data.Tests
                     {
                         foreach (var message in batch)
                         {
-                            if (message.AsString == text) { queue.DeleteMessage(message); found = true; }
+                            if (message.AsString == text)
+                            {
+                                found = true;
+                                try { queue.DeleteMessage(message); }
+                                catch (StorageException) { } // Azurite at times answers 404 for a message just received
+                            }
                             else { others.Add(message); }
                         }
                     }
@@ -267,7 +272,8 @@ namespace LanraTec.Data.Tests
                 {
                     foreach (var message in others)
                     {
-                        queue.UpdateMessage(message, TimeSpan.Zero, MessageUpdateFields.Visibility);
+                        try { queue.UpdateMessage(message, TimeSpan.Zero, MessageUpdateFields.Visibility); }
+                        catch (StorageException) { } // taken by its owner meanwhile
                     }
                 }
                 if (found) { return true; }

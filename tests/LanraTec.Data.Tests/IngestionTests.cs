@@ -374,8 +374,9 @@ namespace LanraTec.Data.Tests
                             bool mine = text.StartsWith("UpdateAlerts " + practiceId + ",")
                                 || (text.StartsWith("UpdatePatientFrom") && ours.Contains(text.Substring(text.IndexOf(' '))));
                             if (!mine) { others.Add(message); continue; }
-                            try { queue.DeleteMessage(message); taken.Add(text); }
-                            catch (StorageException) { } // received meanwhile by a scan of another run: seen again later
+                            taken.Add(text);
+                            try { queue.DeleteMessage(message); }
+                            catch (StorageException) { } // Azurite at times answers 404 for a message just received
                         }
                     }
                 }
