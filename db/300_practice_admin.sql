@@ -86,6 +86,10 @@ CREATE TABLE IF NOT EXISTS "Reports"."ReportFrequency" (
     "Frequency" varchar(255) NOT NULL,
     "IsDeleted" boolean
 );
+-- No call creates frequencies, and a report is made available to a practice with one.
+INSERT INTO "Reports"."ReportFrequency" ("Frequency")
+SELECT f FROM (VALUES ('Weekly'), ('Fortnightly'), ('Monthly')) AS v(f)
+WHERE NOT EXISTS (SELECT 1 FROM "Reports"."ReportFrequency");
 
 CREATE TABLE IF NOT EXISTS "Reports"."PracticeReport" (
     "ID"                serial PRIMARY KEY,

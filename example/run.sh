@@ -30,8 +30,6 @@ INSERT INTO "Ref"."Report" ("ReportTitle", "ReportDescription", "ReportTypeID", 
     SELECT 'Diabetes without HbA1c', 'Patients with diabetes and no HbA1c in a year',
            (SELECT "ID" FROM "Ref"."ReportType" WHERE "Type" = 'Chronic disease'), 1, 1, 'example', now()
     WHERE NOT EXISTS (SELECT 1 FROM "Ref"."Report" WHERE "ReportTitle" = 'Diabetes without HbA1c');
-INSERT INTO "Reports"."ReportFrequency" ("Frequency") SELECT 'Monthly'
-    WHERE NOT EXISTS (SELECT 1 FROM "Reports"."ReportFrequency" WHERE "Frequency" = 'Monthly');
 INSERT INTO "Reports"."PracticeReport" ("PracticeID", "ReportID", "ReportFrequencyID")
     SELECT (SELECT "PracticeID" FROM "dbo"."Practice" WHERE "Abbreviation" = 'EXAMPLE'),
            (SELECT "ID" FROM "Ref"."Report" WHERE "ReportTitle" = 'Diabetes without HbA1c'),
