@@ -262,7 +262,7 @@ $$;
 
 -- PHNs, post codes, job titles, configuration, feedback ------------------------------------------
 
--- EXEC [AUDIT].[GetPHNDetails] @PHNID -> PHNDetailModel (no members the code reads): the PHN's row.
+-- EXEC [AUDIT].[GetPHNDetails] @PHNID -> PHNDetailModel {ID, PHNName, ADGUID}: the PHN's row.
 DROP FUNCTION IF EXISTS "AUDIT"."GetPHNDetails";
 CREATE FUNCTION "AUDIT"."GetPHNDetails"("PHNID" integer)
 RETURNS TABLE("ID" integer, "PHNName" text, "ADGUID" text)

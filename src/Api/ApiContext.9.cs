@@ -183,7 +183,7 @@ namespace LanraTec.Data.Api
                     x.TestName,
                     x.CreatedBy,
                     x.CreatedDate,
-                    x.LOINCClassification,
+                    LoincClassification = x.LOINCClassification.Classification,
                     x.LOINCClassificationID,
                     x.UpdatedBy,
                     x.UpdatedDate,

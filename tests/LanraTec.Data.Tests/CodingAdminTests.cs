@@ -51,7 +51,7 @@ namespace LanraTec.Data.Tests
                 var listed = Assert.Single(api.GetLoincCodes(loinc));
                 Assert.Equal(classification, listed.LoincClassification);
                 Assert.Equal("HbA1c", api.GetLoincCode(listed.Id).TestName);
-                Assert.Contains(api.GetLoincCodes(), c => c.Id == listed.Id);
+                Assert.Contains(api.GetLoincCodes(), c => c.Id == listed.Id && c.LoincClassification == classification);
 
                 api.UpdateLoincCode(new LoincCodeModel { Id = listed.Id, LOINC = loinc, TestName = "Glucose", LoincClassificationID = classId }, "tester");
                 var read = api.GetLoincCode(listed.Id);
@@ -203,6 +203,8 @@ namespace LanraTec.Data.Tests
                 var listed = Assert.Single(api.GetACGEDCCode(code));
                 Assert.Equal(classification, listed.Classification);
                 Assert.Equal(code, api.GetACGEDCCode(listed.GCPHNID).Code);
+                Assert.Equal("", Assert.Single(api.GetEDCCodes(code)).EDCImpact);
+                Assert.Null(api.GetEDCCode(listed.GCPHNID).EDCImpactID);
 
                 api.UpdateACGEDCCode(new ACGEDCCodeModel { Id = listed.GCPHNID, Code = code + "X", EDCClassificationID = classId });
                 var read = api.GetACGEDCCode(listed.GCPHNID);

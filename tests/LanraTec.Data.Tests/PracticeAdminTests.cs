@@ -169,7 +169,10 @@ namespace LanraTec.Data.Tests
 
                 Assert.Contains(api.GetPHNList(), p => p.ID == phnId && p.PHNName == name);
                 Assert.Equal(name, api.GetPHNName(phnId));
-                Assert.NotNull(api.GetPHNDetails(phnId));
+                var details = api.GetPHNDetails(phnId);
+                Assert.Equal(phnId, details.ID);
+                Assert.Equal(name, details.PHNName);
+                Assert.NotEqual(Guid.Empty, Guid.Parse(details.ADGUID));
 
                 Assert.Null(api.GetPHNDetails(int.MaxValue));
                 Assert.Throws<InvalidOperationException>(() => api.GetPHNName(int.MaxValue));

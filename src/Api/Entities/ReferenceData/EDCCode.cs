@@ -19,7 +19,7 @@ namespace LanraTec.Data.Api.Entities.ReferenceData
         /// </summary>
         public int EDCClassificationID { get; set; }
 
-        public int EDCImpactID { get; set; }
+        public int? EDCImpactID { get; set; }
 
         [Required]
         [StringLength(255)]

@@ -11,7 +11,7 @@ namespace LanraTec.Models.Api
         public string    Code                        { get; set; }
         public int       EDCClassificationID         { get; set; }
         public string    EDCClassification           { get; set; }
-        public int       EDCImpactID                 { get; set; }
+        public int?      EDCImpactID                 { get; set; }
         public string    EDCImpact                   { get; set; }
         public string    CreatedBy                   { get; set; }
         public DateTime  CreatedDate                 { get; set; }

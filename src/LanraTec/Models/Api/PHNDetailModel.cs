@@ -7,5 +7,8 @@ namespace LanraTec.Models.Api
     /// </summary>
     public class PHNDetailModel
     {
+        public int    ID                          { get; set; }
+        public string PHNName                     { get; set; }
+        public string ADGUID                      { get; set; }
     }
 }
