@@ -713,9 +713,10 @@ SELECT 20 AS "ExtractionTableID", "PracticeID", "ID", "BirthID" AS "OriginalID" 
 -- CommandType.StoredProcedure (parameters by name). Rows are upserted by (PracticeID, original
 -- ID); when one batch holds the same original ID twice, the last row wins. The four whose ID
 -- mapping the code reads return one row per stored record: (Original<X>ID, New<X>ID).
+-- As in SQL Server, the table parameter may be left out: an empty list arrives so and stores nothing.
 -- ---------------------------------------------------------------------------------------------
 
-CREATE OR REPLACE FUNCTION "API"."CreatePatients"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePatients"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS TABLE("OriginalPatientID" integer, "NewPatientID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -744,7 +745,7 @@ WITH stored AS (
 SELECT stored."PatientID", stored."ID" FROM stored;
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateStaffMembers"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateStaffMembers"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS TABLE("OriginalStaffID" integer, "NewStaffID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -766,7 +767,7 @@ WITH stored AS (
 SELECT stored."StaffID", stored."ID" FROM stored;
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreatePathologyRequests"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePathologyRequests"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS TABLE("OriginalPathologyRequestID" integer, "NewPathologyRequestID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -790,7 +791,7 @@ WITH stored AS (
 SELECT stored."PathologyRequestID", stored."ID" FROM stored;
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreatePatientVisits"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePatientVisits"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS TABLE("OriginalPatientVisitID" integer, "NewPatientVisitID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -814,7 +815,7 @@ WITH stored AS (
 SELECT stored."PatientVisitID", stored."ID" FROM stored;
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateAllergicReactions"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateAllergicReactions"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."AllergicReaction" ("PracticeID", "PatientID", "AllergicReactionID", "StaffID", "AllergyType", "AllergicTo", "Reaction", "Severity", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -835,7 +836,7 @@ ON CONFLICT ("PracticeID", "AllergicReactionID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateAppointmentDates"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateAppointmentDates"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."AppointmentDate" ("PracticeID", "AppointmentDateID", "PatientID", "StaffID", "AppointmentDate", "MDFlag", "BPAppointmentCode", "Location", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -856,7 +857,7 @@ ON CONFLICT ("PracticeID", "AppointmentDateID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateClinicalHistories"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateClinicalHistories"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."ClinicalHistory" ("PracticeID", "ClinicalHistoryID", "PatientID", "StaffID", "YearTranspired", "MDDocle", "BPTermID", "Reason", "ProvisionalDiagnosis", "MDActive", "BPStatusCode", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -880,7 +881,7 @@ ON CONFLICT ("PracticeID", "ClinicalHistoryID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateConsultations"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateConsultations"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Consultation" ("PracticeID", "ConsultationID", "PatientID", "StaffID", "MDStatusCode", "BPRecordStatus", "Date", "Created", "Updated")
@@ -898,7 +899,7 @@ ON CONFLICT ("PracticeID", "ConsultationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateDocuments"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateDocuments"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Document" ("PracticeID", "PatientID", "DocumentID", "Category", "DateReceived", "MDStatusCode", "BPRecordStatus", "DocumentFrom", "MDNotation", "BPNotation", "CheckedByID", "CheckedDate", "Created", "Updated")
@@ -921,7 +922,7 @@ ON CONFLICT ("PracticeID", "DocumentID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateImmunisations"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateImmunisations"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Immunisation" ("PracticeID", "ImmunisationID", "PatientID", "StaffID", "ImmunisationDate", "VaccineName", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -940,7 +941,7 @@ ON CONFLICT ("PracticeID", "ImmunisationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateMBSBilledRecords"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateMBSBilledRecords"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."MBSBilledRecord" ("PracticeID", "MBSBilledRecordID", "PatientVisitID", "Date", "MBSItem", "Cancelled", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -959,7 +960,7 @@ ON CONFLICT ("PracticeID", "MBSBilledRecordID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateMedications"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateMedications"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Medication" ("PracticeID", "MedicationID", "PatientID", "StaffID", "DrugNumber", "Dose", "Quantity", "Repeats", "FirstDate", "LastDate", "CeasedDate", "MDDrugStatus", "BPDrugStatus", "MDFrequency", "BPFrequency", "MDRoute", "BPRoute", "MDDocle", "BPTermID", "Reason", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -992,7 +993,7 @@ ON CONFLICT ("PracticeID", "MedicationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateObservations"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateObservations"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Observation" ("PracticeID", "ObservationID", "PatientID", "StaffID", "Type", "Measurement", "Date", "MDAction", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1013,7 +1014,7 @@ ON CONFLICT ("PracticeID", "ObservationID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreatePathologyResults"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePathologyResults"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."PathologyResult" ("PracticeID", "PathologyResultID", "PathologyRequestID", "Date", "LOINC", "Resultname", "Result", "Units", "Range", "AbnormalFlag", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1036,7 +1037,7 @@ ON CONFLICT ("PracticeID", "PathologyResultID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreatePatientLifestyles"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePatientLifestyles"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."PatientLifestyle" ("PracticeID", "PatientLifestyleID", "PatientID", "MDAllergyStatus", "BPAllergyStatus", "MDSmokingStatus", "BPSmokingStatus", "MDAlcoholStatus", "BPAlcoholStatus", "AuditC", "MDStatusCode", "BPRecordStatus", "LivesAlone", "RACF", "Created", "Updated")
@@ -1061,7 +1062,7 @@ ON CONFLICT ("PracticeID", "PatientLifestyleID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreatePregnancies"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePregnancies"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS TABLE("OriginalPregnancyID" integer, "NewPregnancyID" integer)
 LANGUAGE sql AS $$
 WITH stored AS (
@@ -1085,7 +1086,7 @@ WITH stored AS (
 SELECT stored."PregnancyID", stored."ID" FROM stored;
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreatePrescriptions"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePrescriptions"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Prescription" ("PracticeID", "PrescriptionID", "PatientID", "StaffID", "DrugNumber", "DrugName", "Strength", "Dose", "MDFrequency", "BPFrequency", "MDRoute", "BPRoute", "Quantity", "Repeats", "Date", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1113,7 +1114,7 @@ ON CONFLICT ("PracticeID", "PrescriptionID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateVisitReasons"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateVisitReasons"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."VisitReason" ("PracticeID", "PatientID", "VisitReasonID", "StaffID", "VisitDate", "MDDocle", "BPTermID", "Reason", "MDStatusCode", "BPRecordStatus", "Created", "Updated")
@@ -1134,7 +1135,7 @@ ON CONFLICT ("PracticeID", "VisitReasonID") DO UPDATE SET
         "Updated" = EXCLUDED."Updated";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreatePapSmears"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreatePapSmears"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."PapSmear" ("PracticeID", "PatientID", "PapSmearID", "StaffID", "PapDate", "MDPapCode", "BPPapCode", "HPV", "EndOcx", "Created", "Updated", "OptOut")
@@ -1155,7 +1156,7 @@ ON CONFLICT ("PracticeID", "PapSmearID") DO UPDATE SET
         "OptOut" = EXCLUDED."OptOut";
 $$;
 
-CREATE OR REPLACE FUNCTION "API"."CreateBirths"("PracticeID" integer, "ImportTable" jsonb)
+CREATE OR REPLACE FUNCTION "API"."CreateBirths"("PracticeID" integer, "ImportTable" jsonb DEFAULT NULL)
 RETURNS void
 LANGUAGE sql AS $$
 INSERT INTO "PS"."Birth" ("PracticeID", "BirthID", "PatientID", "PregnancyID", "Weight", "MDStatusCode", "BPRecordStatus", "Created", "Updated")

@@ -209,12 +209,12 @@ namespace LanraTec.Data.Api
         public List<AlertDiagnoses> GetAlertDiagnoses(string search)
         {
             // The search text is passed as a parameter, not joined into the SQL. A null search
-            // gives a SqlParameter with a null value, which ADO.NET leaves out of the command
-            // unless it is set to DBNull.
+            // is sent as DBNull, since ADO.NET leaves a parameter with a null value out of the
+            // command.
             return
                 Database.SqlQuery<AlertDiagnoses>(
                     "EXEC [DataManagement].[List_Alert_Diagnoses] @Search",
-                    new SqlParameter("Search", search)).ToList();
+                    new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -323,7 +323,7 @@ namespace LanraTec.Data.Api
             return
                 Database.SqlQuery<AlertPathology>(
                     "EXEC [DataManagement].[List_Alert_Pathology] @Search",
-                    new SqlParameter("Search", search)).ToList();
+                    new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ namespace LanraTec.Data.Api
     using Data.Api.Entities;
     using Models.Api;
     using PracticeSoftware;
+    using System;
     using System.Collections.Generic;
     using System.Data.SqlClient;
     using System.Linq;
@@ -115,7 +116,7 @@ namespace LanraTec.Data.Api
         {
             // The search text is passed to the procedure unchanged, so how null or empty is
             // handled depends on the procedure.
-            return Database.SqlQuery<ReportImmunisationClassification>("EXEC [DataManagement].[List_Report_Immunisation_Classification] @Search", new SqlParameter("Search", search)).ToList();
+            return Database.SqlQuery<ReportImmunisationClassification>("EXEC [DataManagement].[List_Report_Immunisation_Classification] @Search", new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -202,7 +203,7 @@ namespace LanraTec.Data.Api
         public List<ACGEDCCode> GetACGEDCCode(string search)
         {
             // The search text is passed to the procedure unchanged.
-            return Database.SqlQuery<ACGEDCCode>("EXEC [DataManagement].[List_ACG_EDC_Code] @Search", new SqlParameter("Search", search)).ToList();
+            return Database.SqlQuery<ACGEDCCode>("EXEC [DataManagement].[List_ACG_EDC_Code] @Search", new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -300,7 +301,7 @@ namespace LanraTec.Data.Api
         public List<ACGEDCClassification> GetACGEDCClassification(string search)
         {
             // The search text is passed to the procedure unchanged.
-            return Database.SqlQuery<ACGEDCClassification>("EXEC [DataManagement].[List_ACG_EDC_Classification] @Search", new SqlParameter("Search", search)).ToList();
+            return Database.SqlQuery<ACGEDCClassification>("EXEC [DataManagement].[List_ACG_EDC_Classification] @Search", new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>

@@ -149,6 +149,7 @@ namespace LanraTec.Data.Api
                         // rows with positive IDs are left as they are.
                         if (tk.ID < 0)
                         {
+                            tk.TemplateID = entity.ID;
                             CreateTemplateKeyword(tk);
                         }
                     }

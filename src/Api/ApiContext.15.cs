@@ -439,9 +439,9 @@ namespace LanraTec.Data.Api
         {
             const string procName = @"[API].[DeleteAppointmentDatesForPractice]";
 
+            SqlConnection sqlConn = null;
             try
             {
-                SqlConnection sqlConn = null;
                 // The connection is opened separately from the context's own connection, using the
                 // same connection string.
                 sqlConn = new SqlConnection(this.Database.Connection.ConnectionString);
@@ -459,6 +459,10 @@ namespace LanraTec.Data.Api
             catch (Exception ex)
             {
                 throw new Exception("DeleteAppointmentDatesForPractice: Error executing " + procName + ". Error was " + ex.Message);
+            }
+            finally
+            {
+                sqlConn?.Close();
             }
 
         }

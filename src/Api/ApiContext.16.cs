@@ -367,7 +367,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                cnn.Close();
+                cnn?.Close();
             }
 
             return results;
@@ -426,7 +426,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                cnn.Close();
+                cnn?.Close();
             }
 
             return new ExtractCreateModel()
@@ -453,11 +453,12 @@ namespace LanraTec.Data.Api
 
             try
             {
+                var unmapped = new List<ExtractAllergicReactionModel>();
                 foreach (ExtractAllergicReactionModel item in items)
                 {
                     // Both IDs are replaced only when both mappings exist. An item missing either
-                    // one keeps both extracted IDs and is still passed to the procedure; the gap
-                    // is recorded only in errors.
+                    // one is taken out of items below, so it is not imported; the gap is recorded
+                    // in errors.
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
                     {
                         int patientID = patientIDMapping[item.PatientID];
@@ -467,6 +468,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedAllergicReactionsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -477,6 +479,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 cnn = new SqlConnection(Database.Connection.ConnectionString);
                 cnn.Open();
@@ -504,7 +507,7 @@ namespace LanraTec.Data.Api
                     task.Start();
                 }
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordCount = items.Count;
             }
             catch (Exception ex)
@@ -513,7 +516,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                cnn.Close();
+                cnn?.Close();
             }
 
             return new ExtractCreateModel()
@@ -566,6 +569,7 @@ namespace LanraTec.Data.Api
 
             try
             {
+                var unmapped = new List<ExtractAppointmentDateModel>();
                 foreach (ExtractAppointmentDateModel item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -577,6 +581,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedAppointmentDatesViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -587,6 +592,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 cnn = new SqlConnection(Database.Connection.ConnectionString);
                 cnn.Open();
@@ -603,7 +609,7 @@ namespace LanraTec.Data.Api
 
                 TimeSpan duration = DateTime.Now - start;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.AppointmentDate, items.Count, duration);
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordCount = items.Count;
             }
             catch (Exception ex)
@@ -612,7 +618,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                cnn.Close();
+                cnn?.Close();
             }
 
             return new ExtractCreateModel()
@@ -635,6 +641,7 @@ namespace LanraTec.Data.Api
 
             try
             {
+                var unmapped = new List<ExtractClinicalHistoryModel>();
                 foreach (ExtractClinicalHistoryModel item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -646,6 +653,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedClinicalHistoriesViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -656,6 +664,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 cnn = new SqlConnection(Database.Connection.ConnectionString);
                 cnn.Open();
@@ -672,7 +681,7 @@ namespace LanraTec.Data.Api
 
                 TimeSpan duration = DateTime.Now - start;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.ClinicalHistory, items.Count, duration);
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordCount = items.Count;
             }
             catch (Exception ex)
@@ -681,7 +690,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                cnn.Close();
+                cnn?.Close();
             }
 
             return new ExtractCreateModel()
@@ -705,6 +714,7 @@ namespace LanraTec.Data.Api
 
             try
             {
+                var unmapped = new List<ExtractConsultationModel>();
                 foreach (ExtractConsultationModel item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -716,6 +726,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedConsultationsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -726,6 +737,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 cnn = new SqlConnection(Database.Connection.ConnectionString);
                 cnn.Open();
@@ -742,7 +754,7 @@ namespace LanraTec.Data.Api
 
                 TimeSpan duration = DateTime.Now - start;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.Consultation, items.Count, duration);
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordCount = items.Count;
 
                 // The task starts only after the counts are set, so an import failure queues no
@@ -756,7 +768,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                cnn.Close();
+                cnn?.Close();
             }
 
             return new ExtractCreateModel()

@@ -42,8 +42,8 @@ namespace LanraTec.Data.Api
 
         /// <summary>
         /// Remaps patient and checked-by staff IDs in place on the caller's items, then sends the
-        /// whole batch to API.CreateDocuments. Records with a missing mapping are only reported in
-        /// errors; they stay in items with their extracted IDs. Failures are added to errors rather
+        /// batch to API.CreateDocuments. Records with a missing mapping are reported in errors and
+        /// taken out of items, so they are not imported. Failures are added to errors rather
         /// than thrown, and RecordCount and MaxID stay 0 unless the proc call and timing both
         /// complete.
         /// </summary>
@@ -57,6 +57,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractDocumentModel>();
                 foreach (var item in items)
                 {
                     // A null CheckedByID needs no staff mapping; only the patient mapping is then
@@ -73,6 +74,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedDocumentsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -87,6 +89,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -106,9 +109,9 @@ namespace LanraTec.Data.Api
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.Documents, items.Count, dateTimeDifference);
 
                 // Max throws on an empty list, and the catch below turns that into an error with
-                // RecordCount and MaxID left at 0. MaxID is the highest extracted record ID, not a
-                // database ID.
-                maxID = items.Max(x => x.ID);
+                // RecordCount and MaxID left at 0. MaxID is the highest extracted record ID of the
+                // batch, records left out included, not a database ID.
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
 
             }
@@ -120,7 +123,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
@@ -138,6 +141,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractImmunisationModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -149,6 +153,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedImmunisationsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -159,6 +164,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -173,7 +179,7 @@ namespace LanraTec.Data.Api
                 var dateTimeDifference = DateTime.Now - startTime;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.Immunisations, items.Count, dateTimeDifference);
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
             }
 
@@ -184,7 +190,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
@@ -202,10 +208,11 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractMBSBilledRecordModel>();
                 foreach (var item in items)
                 {
-                    // A visit ID missing from the mapping leaves the record with its extracted
-                    // visit ID.
+                    // A record whose visit ID is missing from the mapping is left out of the
+                    // import.
                     if (patientVisitIDMapping.ContainsKey(item.PatientVisitID))
                     {
                         var newID = patientVisitIDMapping[item.PatientVisitID];
@@ -213,9 +220,11 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         errors.Add(string.Format("ProcessExtractedMBSBilledRecordsViaBulkInsert - could not find a patient visit with id {0}", item.PatientVisitID));
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -230,7 +239,7 @@ namespace LanraTec.Data.Api
                 var dateTimeDifference = DateTime.Now - startTime;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.MBSRecords, items.Count, dateTimeDifference);
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
             }
 
@@ -241,7 +250,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
@@ -258,6 +267,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractMedicationModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -269,6 +279,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedMedicationsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -279,6 +290,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -293,7 +305,7 @@ namespace LanraTec.Data.Api
                 var dateTimeDifference = DateTime.Now - startTime;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.Medications, items.Count, dateTimeDifference);
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
             }
 
@@ -304,7 +316,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
@@ -321,6 +333,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractObservationModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -332,6 +345,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedObservationsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -342,6 +356,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -356,7 +371,7 @@ namespace LanraTec.Data.Api
                 var dateTimeDifference = DateTime.Now - startTime;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.Observations, items.Count, dateTimeDifference);
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
             }
 
@@ -367,7 +382,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
@@ -386,6 +401,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractPatientVisitModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -400,6 +416,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedPatientVisitsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -410,6 +427,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
                 var command = new SqlCommand("API.CreatePatientVisits", connection);
@@ -446,7 +464,7 @@ namespace LanraTec.Data.Api
                 });
                 task.Start();
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
 
                 var dateTimeDifference = DateTime.Now - startTime;
@@ -460,7 +478,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
         }
@@ -504,6 +522,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractPathologyResultModel>();
                 foreach (var item in items)
                 {
                     if (pathologyRequestIDMapping.ContainsKey(item.PathologyRequestID))
@@ -513,9 +532,11 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         errors.Add(string.Format("ProcessExtractedPathologyResultRecords - could not find a pathology request record with id {0}", item.PathologyRequestID));
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -530,7 +551,7 @@ namespace LanraTec.Data.Api
                 var dateTimeDifference = DateTime.Now - startTime;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.PathologyResults, items.Count, dateTimeDifference);
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
             }
 
@@ -541,7 +562,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
@@ -557,6 +578,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractPatientLifestyleModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID))
@@ -566,9 +588,11 @@ namespace LanraTec.Data.Api
                     }
                     else if (!patientIDMapping.ContainsKey(item.PatientID))
                     {
+                        unmapped.Add(item);
                         errors.Add(string.Format("ProcessExtractedPatientLifeStylesViaBulkInsert - could not find a patient with id {0}", item.PatientID));
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -583,7 +607,7 @@ namespace LanraTec.Data.Api
                 var dateTimeDifference = DateTime.Now - startTime;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.PatientLifestyles, items.Count, dateTimeDifference);
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
             }
 
@@ -594,7 +618,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };
@@ -613,6 +637,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractPathologyRequestModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -624,6 +649,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedPathologyRequestsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -634,6 +660,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
 
@@ -663,7 +690,7 @@ namespace LanraTec.Data.Api
                     }
                 }
 
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 recordsProcesses = items.Count;
 
                 var dateTimeDifference = DateTime.Now - startTime;
@@ -676,7 +703,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel() { RecordCount = recordsProcesses, MaxID = maxID };

@@ -159,7 +159,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                conn.Close();
+                conn?.Close();
             }
         }
 
@@ -210,7 +210,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                conn.Close();
+                conn?.Close();
             }
          
         }

@@ -202,7 +202,7 @@ namespace LanraTec.Data.Api
 		    // The search text goes to the procedure unchanged, and how a null or empty search
 		    // filters rows is decided there.
 		    return this.Database.SqlQuery<AlertRule>("EXEC [DataManagement].[ListAlertRules] @Search",
-		        new SqlParameter("Search", search)).ToList();
+		        new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
 	    }
 
 	    public AlertRule GetAlertRule(int id)
@@ -299,7 +299,7 @@ namespace LanraTec.Data.Api
         public List<AlertMedication> GetAlertMedications(string search)
         {
             return this.Database.SqlQuery<AlertMedication>("EXEC [DataManagement].[List_Alert_Medications] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         public AlertMedication GetAlertMedication(int id)

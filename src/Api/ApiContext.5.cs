@@ -144,10 +144,11 @@ namespace LanraTec.Data.Api
                                 continue;
                             }
                         }
-                        // Unlike CreateReport, ReportID is not set here, so a new keyword goes in
-                        // with whatever ReportID the caller put on it.
+                        // As in CreateReport, a new keyword is linked to this report whatever
+                        // ReportID the caller put on it.
                         if (r.ID < 0)
                         {
+                            r.ReportID = report.ID;
                             // Keyword changes are written before the report itself is saved, so a
                             // failure in SaveChanges below leaves them in place.
                             CreateReportKeyword(r);

@@ -28,6 +28,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractPregnancyModel>();
                 foreach (var item in items)
                 {
                     // Remaps each item's PatientID in place from the extracted ID to the database
@@ -40,11 +41,13 @@ namespace LanraTec.Data.Api
                     }
                     else if (!patientIDMapping.ContainsKey(item.PatientID))
                     {
-                        // A missing patient is only recorded in errors. The item is still sent to
-                        // the procedure.
+                        unmapped.Add(item);
+                        // A missing patient is recorded in errors, and the item is left out of the
+                        // import.
                         errors.Add(string.Format("ProcessExtractedPregnanciesViaBulkInsert - could not find a patient with id {0}", item.PatientID));
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
@@ -87,7 +90,7 @@ namespace LanraTec.Data.Api
                 // succeed. On any exception both stay 0. Max is computed over the extracted IDs,
                 // and the remap loop never changes item.ID. For example, items with IDs 4, 9 and 7
                 // give MaxID 9.
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 count = items.Count;
             }
             catch (Exception ex)
@@ -98,7 +101,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel()
@@ -122,6 +125,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractPrescriptionModel>();
                 foreach (var item in items)
                 {
                     // IDs are remapped only when both the patient and the staff member are found.
@@ -136,6 +140,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedPrescriptionsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -146,6 +151,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
@@ -166,7 +172,7 @@ namespace LanraTec.Data.Api
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.Prescription, items.Count, diff);
                 // MaxID and RecordCount keep their 0 defaults when an exception occurs before this
                 // point.
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 count = items.Count;
             }
             catch (Exception ex)
@@ -175,7 +181,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel()
@@ -199,6 +205,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractVisitReasonModel>();
                 foreach (var item in items)
                 {
                     // If only one of the two keys is found, both IDs stay as extracted.
@@ -211,6 +218,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedVisitReasonsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -221,6 +229,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
@@ -237,7 +246,7 @@ namespace LanraTec.Data.Api
                 var after = System.DateTime.Now;
                 var diff = after - before;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.VisitReason, items.Count, diff);
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 count = items.Count;
             }
             catch (Exception ex)
@@ -246,7 +255,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel()
@@ -269,6 +278,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractPapSmearModel>();
                 foreach (var item in items)
                 {
                     // Remapping requires both keys. A partial hit leaves both IDs unchanged.
@@ -281,6 +291,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedPapSmearsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -291,6 +302,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
@@ -307,7 +319,7 @@ namespace LanraTec.Data.Api
                 var after = System.DateTime.Now;
                 var diff = after - before;
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.PapSmear, items.Count, diff);
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 count = items.Count;
             }
             catch (Exception ex)
@@ -316,7 +328,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel()
@@ -341,6 +353,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
+                var unmapped = new List<ExtractBirthModel>();
                 foreach (var item in items)
                 {
                     // The patient and pregnancy IDs are remapped together only when both are
@@ -354,6 +367,7 @@ namespace LanraTec.Data.Api
                     }
                     else
                     {
+                        unmapped.Add(item);
                         if (!patientIDMapping.ContainsKey(item.PatientID))
                         {
                             errors.Add(string.Format("ProcessExtractedBirthRecordsViaBulkInsert - could not find a patient with id {0}", item.PatientID));
@@ -364,6 +378,7 @@ namespace LanraTec.Data.Api
                         }
                     }
                 }
+                items.RemoveAll(unmapped.Contains);
 
                 connection = new SqlConnection(Database.Connection.ConnectionString);
                 connection.Open();
@@ -381,7 +396,7 @@ namespace LanraTec.Data.Api
                 var diff = after - before;
                 // The timing is recorded against ExtractionTable.BirthRecord.
                 CreatePracticeExtractionTiming(practiceID, ExtractionTable.BirthRecord, items.Count, diff);
-                maxID = items.Max(x => x.ID);
+                maxID = items.Concat(unmapped).Max(x => x.ID);
                 count = items.Count;
             }
             catch (Exception ex)
@@ -390,7 +405,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                connection.Close();
+                connection?.Close();
             }
 
             return new ExtractCreateModel()

@@ -60,15 +60,15 @@ namespace LanraTec.Data.Api
         }
 
         /// <summary>
-        /// Lists rows through the stored procedure, using search as its only argument. If search is
-        /// null, ADO.NET treats the parameter as not supplied rather than as SQL NULL. ToList
+        /// Lists rows through the stored procedure, using search as its only argument. A null search
+        /// is sent as SQL NULL (DBNull), since ADO.NET leaves out a parameter whose value is null. ToList
         /// materialises the rows before returning.
         /// </summary>
         public List<Entities.AlertPathologyClassification> GetAlertPathologyClassification(string search)
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.AlertPathologyClassification>("EXEC [DataManagement].[List_Alert_Pathology_Classification] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -129,14 +129,13 @@ namespace LanraTec.Data.Api
         #region Alert - Medication Rule Filter
 
         /// <summary>
-        /// Lists filters through the stored procedure. A null search is sent as an unsupplied
-        /// parameter, not as SQL NULL.
+        /// Lists filters through the stored procedure. A null search is sent as SQL NULL.
         /// </summary>
         public List<Entities.AlertMedicationRuleFilter> GetAlertMedicationRuleFilter(string search)
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.AlertMedicationRuleFilter>("EXEC [DataManagement].[List_Alert_Medication_Rule_Filter] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -207,7 +206,7 @@ namespace LanraTec.Data.Api
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.ReportDiagnosis>("EXEC [DataManagement].[List_Report_Diagnosis] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -294,7 +293,7 @@ namespace LanraTec.Data.Api
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.ReportPathology>("EXEC [DataManagement].[List_Report_Pathology] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -397,7 +396,7 @@ namespace LanraTec.Data.Api
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.ReportMedication>("EXEC [DataManagement].[List_Report_Medications] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -477,14 +476,14 @@ namespace LanraTec.Data.Api
         #region Diagnosis Classifications
 
         /// <summary>
-        /// Lists diagnosis classifications for the search text. A null search is sent as an
-        /// unsupplied parameter.
+        /// Lists diagnosis classifications for the search text. A null search is sent as SQL
+        /// NULL.
         /// </summary>
         public List<Entities.ReportDiagnosisClassification> GetReportDiagnosisClassification(string search)
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.ReportDiagnosisClassification>("EXEC [DataManagement].[List_Report_Diagnosis_Classification] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -547,14 +546,13 @@ namespace LanraTec.Data.Api
         #region Medication Classifications
 
         /// <summary>
-        /// Lists drug classifications for the search text. A null search is sent as an unsupplied
-        /// parameter.
+        /// Lists drug classifications for the search text. A null search is sent as SQL NULL.
         /// </summary>
         public List<Entities.ReportDrugClassification> GetReportDrugClassification(string search)
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.ReportDrugClassification>("EXEC [DataManagement].[List_Report_Drug_Classification] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -623,7 +621,7 @@ namespace LanraTec.Data.Api
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.LoincClassification>("EXEC [DataManagement].[List_Report_Pathology_Classification] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
 
         /// <summary>
@@ -686,14 +684,13 @@ namespace LanraTec.Data.Api
         #region Immunisation
 
         /// <summary>
-        /// Lists immunisations for the search text. A null search is sent as an unsupplied
-        /// parameter.
+        /// Lists immunisations for the search text. A null search is sent as SQL NULL.
         /// </summary>
         public List<Entities.ReportImmunisation> GetReportImmunisation(string search)
         {
             //Execute the command and return the result set
             return Database.SqlQuery<Entities.ReportImmunisation>("EXEC [DataManagement].[List_Report_Immunisation] @Search",
-                new SqlParameter("Search", search)).ToList();
+                new SqlParameter("Search", (object)search ?? DBNull.Value)).ToList();
         }
         #endregion
 

@@ -142,7 +142,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                con.Close();
+                con?.Close();
             }
 
             // Each list is empty rather than null when its result set returned no rows.
@@ -199,7 +199,7 @@ namespace LanraTec.Data.Api
             }
             finally
             {
-                con.Close();
+                con?.Close();
             }
             return status;
         }
@@ -332,7 +332,7 @@ namespace LanraTec.Data.Api
 			}
 			finally
 			{
-				con.Close();
+				con?.Close();
 			}
 		}
 
@@ -352,7 +352,7 @@ namespace LanraTec.Data.Api
                 "EXEC [API].[UpdateAlertResponse] @ID, @ActionID, @GPComment",
                 new SqlParameter("ID", id),
                 new SqlParameter("ActionID", actionId),
-                new SqlParameter("GPComment", comment));
+                new SqlParameter("GPComment", (object)comment ?? DBNull.Value));
         }
         /// <summary>
         /// Create Report Resopnse
@@ -369,7 +369,7 @@ namespace LanraTec.Data.Api
                 new SqlParameter("ReportDataID", model.ReportDataID),
                 new SqlParameter("GPID", model.GPID),
                 new SqlParameter("ActionID", model.ActionID),
-                new SqlParameter("Comment", model.Comment));
+                new SqlParameter("Comment", (object)model.Comment ?? DBNull.Value));
         }
 
         /// <summary>

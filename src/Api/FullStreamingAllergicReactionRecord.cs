@@ -66,9 +66,9 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            // Unlike the ACG trigger parameter, an empty list is passed as this, not DBNull, so
-            // the enumerator yields no rows.
-            return new SqlParameter("@ImportTable", this)
+            // As for the ACG trigger parameter, an empty list is sent as null, since a structured
+            // parameter with zero rows cannot be streamed from an enumerator.
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractAllergicReaction",
                 SqlDbType = SqlDbType.Structured

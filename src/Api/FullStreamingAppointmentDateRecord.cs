@@ -62,9 +62,9 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            // The list is passed as this even when empty; enumeration happens only when the
-            // command runs, so the list must stay unchanged until then.
-            return new SqlParameter("@ImportTable", this)
+            // An empty list is sent as null; enumeration happens only when the command runs, so
+            // the list must stay unchanged until then.
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractAppointmentDate",
                 SqlDbType = SqlDbType.Structured

@@ -57,7 +57,7 @@ namespace LanraTec.Data.Api
         {
             // Enumeration is deferred until the command executes, so rows are built while the
             // command runs, not here.
-            return new SqlParameter("@ImportTable", this)
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractBirth",
                 SqlDbType = SqlDbType.Structured

@@ -71,9 +71,9 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            // Passes this enumerator as a structured parameter; an empty list yields zero rows
-            // rather than DBNull.
-            return new SqlParameter("@ImportTable", this)
+            // Passes this enumerator as a structured parameter; an empty list is sent as null,
+            // which the procedure receives as a table with zero rows.
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractClinicalHistory",
                 SqlDbType = SqlDbType.Structured

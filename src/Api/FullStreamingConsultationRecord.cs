@@ -57,7 +57,7 @@ namespace LanraTec.Data.Api
         public SqlParameter GetSQLParameter()
         {
             // The list is read lazily when the command executes, not when this parameter is made.
-            return new SqlParameter("@ImportTable", this)
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractConsultation",
                 SqlDbType = SqlDbType.Structured

@@ -69,8 +69,8 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            // An empty list still passes this, so the table parameter arrives with no rows.
-            return new SqlParameter("@ImportTable", this)
+            // An empty list is sent as null, so the table parameter arrives with no rows.
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractDocument",
                 SqlDbType = SqlDbType.Structured

@@ -59,7 +59,7 @@ namespace LanraTec.Data.Api
         {
             // Enumeration is deferred to command execution, so the list must not change before
             // then.
-            return new SqlParameter("@ImportTable", this)
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractImmunisation",
                 SqlDbType = SqlDbType.Structured

@@ -57,9 +57,9 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            // Passes this enumerator even when the list is empty, so the procedure receives zero
-            // rows.
-            return new SqlParameter("@ImportTable", this)
+            // Passes this enumerator, or null when the list is empty, so the procedure then
+            // receives zero rows.
+            return new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null)
             {
                 TypeName = "PS.udtExtractMBSBilledRecord",
                 SqlDbType = SqlDbType.Structured

@@ -55,8 +55,8 @@ namespace LanraTec.Data.Api
                               new SqlMetaData("Updated", SqlDbType.DateTime)
                           };
 
-            // The driver rejects a structured parameter that yields no rows, so an empty list
-            // cannot be sent this way.
+            // The driver rejects a structured parameter that yields no rows, so GetSQLParameter
+            // sends an empty list as null instead.
             foreach (ExtractMedicationModel record in _inputData)
             {
                 // Create a new record
@@ -103,7 +103,7 @@ namespace LanraTec.Data.Api
         {
             // Passing this as the value lets ADO.NET enumerate the records while the command
             // executes, instead of buffering a DataTable first.
-            SqlParameter importTableParam = new SqlParameter("@ImportTable", this); 
+            SqlParameter importTableParam = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null); 
             importTableParam.TypeName = "PS.udtExtractMedication";
             importTableParam.SqlDbType = SqlDbType.Structured;     
             return importTableParam;

@@ -72,7 +72,7 @@ namespace LanraTec.Data.Api
         public SqlParameter GetSQLParameter()
         {
             // The parameter name @ImportTable must match the name the stored procedure declares.
-            SqlParameter importTableParam = new SqlParameter("@ImportTable", this);
+            SqlParameter importTableParam = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null);
             importTableParam.TypeName = "PS.udtExtractObservation";
             importTableParam.SqlDbType = SqlDbType.Structured;     
             return importTableParam;

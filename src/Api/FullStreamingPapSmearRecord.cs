@@ -73,7 +73,7 @@ namespace LanraTec.Data.Api
         {
             // The enumerator is read at execute time, so the list behind it must stay populated
             // until then.
-            SqlParameter importTableParam = new SqlParameter("@ImportTable", this); 
+            SqlParameter importTableParam = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null); 
             importTableParam.TypeName = "PS.udtExtractPapSmear";
             importTableParam.SqlDbType = SqlDbType.Structured;     
             return importTableParam;

@@ -71,7 +71,7 @@ namespace LanraTec.Data.Api
         {
             // Rows are pulled from this enumerable during execution, so there is one pass per
             // command run.
-            SqlParameter importTableParam = new SqlParameter("@ImportTable", this);
+            SqlParameter importTableParam = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null);
             importTableParam.TypeName = "PS.udtExtractPathologyRequest";
             importTableParam.SqlDbType = SqlDbType.Structured;     
             return importTableParam;

@@ -79,7 +79,7 @@ namespace LanraTec.Data.Api
         {
             // Structured type and TypeName must both be set, or the enumerable cannot be sent as a
             // table-valued parameter.
-            SqlParameter importTableParam = new SqlParameter("@ImportTable", this); 
+            SqlParameter importTableParam = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null); 
             importTableParam.TypeName = "PS.udtExtractPathologyResult";
             importTableParam.SqlDbType = SqlDbType.Structured;     
             return importTableParam;

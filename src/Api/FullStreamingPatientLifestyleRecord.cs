@@ -85,7 +85,7 @@ namespace LanraTec.Data.Api
         public SqlParameter GetSQLParameter()
         {
             // The list must stay intact until the command finishes reading the rows.
-            SqlParameter importTableParam = new SqlParameter("@ImportTable", this);
+            SqlParameter importTableParam = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null);
             importTableParam.TypeName = "PS.udtExtractPatientLifestyle";
             importTableParam.SqlDbType = SqlDbType.Structured;     
             return importTableParam;

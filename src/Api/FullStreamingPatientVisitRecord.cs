@@ -69,7 +69,7 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            SqlParameter param = new SqlParameter("@ImportTable", this) { TypeName = "PS.udtExtractPatientVisit", SqlDbType = System.Data.SqlDbType.Structured };
+            SqlParameter param = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null) { TypeName = "PS.udtExtractPatientVisit", SqlDbType = System.Data.SqlDbType.Structured };
 
             return param;
         }

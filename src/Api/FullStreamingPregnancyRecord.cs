@@ -67,7 +67,7 @@ namespace LanraTec.Data.Api
 
         public SqlParameter GetSQLParameter()
         {
-            SqlParameter param = new SqlParameter("@ImportTable", this) { TypeName = "PS.udtExtractPregnancy", SqlDbType = System.Data.SqlDbType.Structured };
+            SqlParameter param = new SqlParameter("@ImportTable", _inputData.Count > 0 ? (object)this : null) { TypeName = "PS.udtExtractPregnancy", SqlDbType = System.Data.SqlDbType.Structured };
             
             return param;
         }

@@ -458,10 +458,9 @@ namespace LanraTec.Data.BestPractice
             ValidateParameter(lastPrescriptionId, "lastPrescriptionId", "last prescription");
             ValidateParameter(practionerId, "practionerId", "practitioner");
 
-            // pollingPeriod is in milliseconds and is divided as an integer, so the fraction of a
-            // second is dropped. For example, 90500 becomes 90, giving a cutoff 90 seconds before
-            // now.
-            DateTime cutoffTime = DateTime.Now.AddSeconds(-(pollingPeriod / 1000));
+            // pollingPeriod is in milliseconds and is used whole. For example, 90500 gives a cutoff
+            // 90.5 seconds before now.
+            DateTime cutoffTime = DateTime.Now.AddMilliseconds(-pollingPeriod);
 
             // Unlike GetPrescriptions, this matches IDs at or below lastPrescriptionId. It returns
             // earlier prescriptions that were updated within the polling period, not new ones.

@@ -650,9 +650,9 @@ namespace LanraTec.Data.MedicalDirector
             ValidateParameter(lastPrescriptionId, "lastPrescriptionId", "last prescription");
             ValidateParameter(practionerId, "practionerId", "practitioner");
 
-            // The polling period arrives in milliseconds and is converted by integer division. For
-            // example, 2500 ms becomes 2 s, so the window is 2 seconds.
-            DateTime cutoffTime = DateTime.Now.AddSeconds(-(pollingPeriod / 1000));
+            // The polling period arrives in milliseconds and is used whole. For example, 2500 ms
+            // gives a window of 2.5 seconds.
+            DateTime cutoffTime = DateTime.Now.AddMilliseconds(-pollingPeriod);
 
             // This is the opposite of GetPrescriptions. It looks at RX_ID values at or below the
             // last id already handed out, and picks those re-stamped within the polling window, so

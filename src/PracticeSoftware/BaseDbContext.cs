@@ -59,7 +59,7 @@ namespace LanraTec.Data.PracticeSoftware
         {
             // Escape quotes by doubling and strip any newline formatting from the data, before
             // quoting it to support inclusion of commas and new lines in the output.
-            string value = data.ToString().Replace("\"", "\"\"").Replace(Environment.NewLine, String.Empty);
+            string value = data.ToString().Replace("\"", "\"\"").Replace("\r", String.Empty).Replace("\n", String.Empty);
             // A value such as say "hi" with an embedded newline becomes "say ""hi""" on one line,
             // so each row stays on one output line.
             return "\"" + value + "\"";
@@ -119,8 +119,8 @@ namespace LanraTec.Data.PracticeSoftware
                             // result is never empty.
                             writer.WriteLine(String.Join(separator, fields));
                         }
-                        // The connection is closed here only on success; on an exception this line
-                        // is skipped.
+                        // The connection is closed here on success, and in the finally block below
+                        // on an exception.
                         command.Connection.Close();
                     }
                     // The stream position is left at the end of the written data, so callers must
@@ -146,6 +146,11 @@ namespace LanraTec.Data.PracticeSoftware
                 // Bare throw keeps the original stack trace of the SqlException.
                 throw;
             }
+            finally
+            {
+                command?.Connection.Close();
+                command?.Dispose();
+            }
         }
 
         /// <summary>
@@ -161,6 +166,7 @@ namespace LanraTec.Data.PracticeSoftware
             // rejected.
             ValidateParameter((int)extractionTable, "extractionTable", "ExtractionTable");
             ValidateParameter(sql, "sql", "SQL query");
+            Database.CommandTimeout = timeout;
 
             // An enum value with no matching case falls through the switch and yields an empty
             // list rather than an error.
@@ -274,13 +280,14 @@ namespace LanraTec.Data.PracticeSoftware
         }
 
         /// <summary>
-        /// Returns the first integer of the result, or 0 when the query returns no rows; the
-        /// timeout argument is not applied to the query.
+        /// Returns the first integer of the result, or 0 when the query returns no rows, within the
+        /// given timeout in seconds.
         /// </summary>
         public int ExecuteScalarQuery(ExtractionTable extractionTable, string sql, int _commandtimeout)
         {
             ValidateParameter((int)extractionTable, "extractionTable", "ExtractionTable");
             ValidateParameter(sql, "sql", "SQL query");
+            Database.CommandTimeout = _commandtimeout;
 
             // The extraction table is validated but not used to shape the query.
             int count = Database.SqlQuery<int>(sql).FirstOrDefault();

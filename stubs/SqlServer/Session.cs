@@ -185,6 +185,9 @@ sealed class Session(TcpClient client)
             if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 var vars = ps.Skip(2).ToDictionary(p => p.Name.TrimStart('@'), CI);
+                // SqlClient sends a parameter whose value is null (not DBNull) as "default", which sp_executesql refuses.
+                if (ps.Skip(2).FirstOrDefault(p => p.Default) is { } missing)
+                    throw new StubError(8178, $"The parameterized query '({ps[1].Value}){ps[0].Value}' expects the parameter '{missing.Name}', which was not supplied.");
                 Execute(ps[0].Value as string ?? "", vars, outputs, inProc: true);
             }
             else

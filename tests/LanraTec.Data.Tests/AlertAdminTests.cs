@@ -30,6 +30,7 @@ namespace LanraTec.Data.Tests
                 api.CreateAlertRule(new AlertRuleModel { RuleName = name, RuleFilterID = filterId, AlertMessage = "Check kidney function", AlertRecommendation = "Order a test" });
 
                 var listed = Assert.Single(api.GetAlertRules(name));
+                Assert.Contains(api.GetAlertRules(null), r => r.ID == listed.ID);
                 Assert.Equal("Check kidney function", listed.AlertMessage);
                 Assert.Equal(filter, listed.Description);
                 Assert.Contains(api.GetAlertRuleFilters(), f => f.ID == filterId && f.Description == filter);
@@ -137,6 +138,7 @@ namespace LanraTec.Data.Tests
                 api.CreateAlertDiagnoses(new AlertDiagnosesModel { RuleID = ruleId, ICPC2 = icpc });
 
                 var listed = Assert.Single(api.GetAlertDiagnoses(icpc));
+                Assert.Contains(api.GetAlertDiagnoses(null), d => d.GCPHNID == listed.GCPHNID);
                 Assert.Equal(ruleName, listed.RuleName);
                 var read = api.GetAlertDiagnoses(listed.GCPHNID);
                 Assert.Equal(icpc, read.ICPC2);
@@ -186,6 +188,7 @@ namespace LanraTec.Data.Tests
                 api.CreateAlertPathology(new AlertPathologyModel { RuleID = ruleId, PathologyCodeID = codeId, PathologyClassificationID = firstClass });
 
                 var listed = Assert.Single(api.GetAlertPathology(testName));
+                Assert.Contains(api.GetAlertPathology(null), a => a.GCPHNID == listed.GCPHNID);
                 Assert.Equal(loinc, listed.LOINC);
                 Assert.Equal(ruleName, listed.RuleName);
                 Assert.Equal(firstClassName, listed.Classification);

@@ -337,6 +337,18 @@ namespace LanraTec.Data.Tests
         }
 
         [Fact]
+        public void ExtractionSqlStopsAtTheTimeoutItIsGiven()
+        {
+            // The practice database stand-in runs on PostgreSQL, whose pg_sleep makes the query slow.
+            const string slow = "SELECT [InvoiceID] AS [ID] FROM [dbo].[Invoices] CROSS JOIN (SELECT pg_sleep(3) AS [Slept]) AS [s]";
+            using (var bp = Open())
+            {
+                Assert.ThrowsAny<System.Data.Common.DbException>(() => bp.ExecuteQueryToModel(ExtractionTable.PatientVisit, slow, 1));
+                Assert.ThrowsAny<System.Data.Common.DbException>(() => bp.ExecuteScalarQuery(ExtractionTable.PatientVisit, "SELECT COUNT(*) FROM (" + slow + ") AS [q]", 1));
+            }
+        }
+
+        [Fact]
         public void ExtractionSqlRefusesAnEmptyQueryOrSeparator()
         {
             using (var bp = Open())

@@ -110,6 +110,7 @@ namespace LanraTec.Data.Tests
         {
             int practiceId = NewPractice(BestPracticeID);
             var first = EmptyBatch();
+            first.Patients.Add(new ExtractPatientModel { ID = 1, EID = "E1", Created = Created });
             first.Staff.Add(new ExtractStaffModel { ID = 7, Created = Created });
             first.Staff.Add(new ExtractStaffModel { ID = 8, Created = Created });
             first.Immunisations.Add(new ExtractImmunisationModel { ID = 83, PatientID = 1, StaffID = 7, Created = Created });
@@ -167,7 +168,10 @@ namespace LanraTec.Data.Tests
             var batch = EmptyBatch();
             batch.Patients.Add(new ExtractPatientModel { ID = 1, EID = "E1", Created = Created });
             batch.Staff.Add(new ExtractStaffModel { ID = 7, Created = Created });
-            batch.Medications.Add(new ExtractMedicationModel { ID = 111, PatientID = 99, StaffID = 7, Created = Created });
+            batch.Medications.Add(new ExtractMedicationModel { ID = 111, PatientID = 1, StaffID = 7, Created = Created });
+            batch.Medications.Add(new ExtractMedicationModel { ID = 112, PatientID = 99, StaffID = 7, Created = Created });
+            // No document finds its patient, so the documents' call gets no rows.
+            batch.Documents.Add(new ExtractDocumentModel { ID = 71, PatientID = 98, Created = Created });
             // A date before 1753 does not fit SqlDbType.DateTime: the observations' call fails.
             batch.Observations.Add(new ExtractObservationModel { ID = 121, PatientID = 1, StaffID = 7, Type = "BP", Created = DateTime.MinValue });
 
@@ -179,14 +183,18 @@ namespace LanraTec.Data.Tests
 
             var lines = result.Message.Split('\n');
             Assert.StartsWith("Inserted 3 records in ", lines[0]);
-            Assert.Equal("ProcessExtractedMedicationsViaBulkInsert - could not find a patient with id 99", lines[1]);
-            Assert.StartsWith("ProcessExtractedObservationsViaBulkInsert: Error occurred - ", lines[2]);
-            Assert.Equal(111, result.LastMedicationID);
+            Assert.Equal("ProcessExtractedDocumentsViaBulkInsert - could not find a patient with id 98", lines[1]);
+            Assert.Equal("ProcessExtractedMedicationsViaBulkInsert - could not find a patient with id 99", lines[2]);
+            Assert.StartsWith("ProcessExtractedObservationsViaBulkInsert: Error occurred - ", lines[3]);
+            Assert.Equal(5, lines.Length);
+            Assert.Equal(71, result.LastDocumentID);
+            Assert.Equal(112, result.LastMedicationID);
             Assert.Equal(0, result.LastObservationID);
-            // The medication is stored with the IDs it was extracted with; the observation not at all.
-            Assert.Equal(99, Stored(practiceId, "Medication", "MedicationID", 111, "PatientID"));
-            Assert.Equal(7, Stored(practiceId, "Medication", "MedicationID", 111, "StaffID"));
-            Assert.Equal(0, (int)TestDb.Scalar(TestDb.Api, "SELECT COUNT(*) FROM [PS].[Observation] WHERE [PracticeID] = @p0", practiceId));
+            // Records whose patient is not in the batch are not stored, and trigger nothing; the observation is not stored at all.
+            int p1 = Stored(practiceId, "Patient", "PatientID", 1, "ID");
+            Assert.Equal(p1 + "|" + Stored(practiceId, "Staff", "StaffID", 7, "ID"), Pairs("SELECT [PatientID], [StaffID] FROM [PS].[Medication] WHERE [PracticeID] = @p0", practiceId));
+            Assert.Equal(p1.ToString(), Pairs("SELECT [PatientID] FROM [API].[ACGTriggerDetail] WHERE [PracticeID] = @p0", practiceId));
+            Assert.Equal(0, (int)TestDb.Scalar(TestDb.Api, "SELECT (SELECT COUNT(*) FROM [PS].[Observation] WHERE [PracticeID] = @p0) + (SELECT COUNT(*) FROM [PS].[Document] WHERE [PracticeID] = @p0)", practiceId));
         }
 
         [Fact]
@@ -222,6 +230,9 @@ namespace LanraTec.Data.Tests
 
             using (var api = new ApiContext())
             {
+                // With a pool of one connection, a second call waits for the first call's connection.
+                api.Database.Connection.ConnectionString = TestDb.Api + ";Max Pool Size=1;Connect Timeout=3;Application Name=Delete " + practiceId;
+                api.DeleteAppointmentDatesForPractice(practiceId);
                 api.DeleteAppointmentDatesForPractice(practiceId);
                 Assert.Equal(2, api.DeleteMBSBilledForPractice(practiceId));
                 Assert.Equal(0, api.DeleteMBSBilledForPractice(practiceId));

@@ -167,7 +167,7 @@ namespace LanraTec.Data.Tests
                 Assert.Equal(firstName, kept.Keyword);
 
                 kept.IsDeleted = true;
-                report.ReportKeywords.Add(new ReportKeywordModel { ID = -1, ReportID = report.ID, KeywordID = second });
+                report.ReportKeywords.Add(new ReportKeywordModel { ID = -1, KeywordID = second });
                 api.UpdateReport(report, "tester");
 
                 Assert.Equal(new[] { second }, api.GetReport(report.ID).ReportKeywords.Select(k => k.KeywordID));

@@ -77,7 +77,7 @@ namespace LanraTec.Data.Tests
                 model.TemplateKeywords = new List<TemplateKeywordModel>
                 {
                     new TemplateKeywordModel { ID = links.Single(k => k.KeywordID == removed).ID, IsDeleted = true },
-                    new TemplateKeywordModel { ID = -1, TemplateID = id, KeywordID = added }
+                    new TemplateKeywordModel { ID = -1, KeywordID = added }
                 };
                 api.UpdateTemplate(model);
 

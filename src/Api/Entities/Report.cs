@@ -27,7 +27,7 @@ namespace LanraTec.Data.Api.Entities {
     public bool? IsDeleted { get; set; }
 
     /// <summary>
-    /// ReportConfiguration redeclares ReportTypeID, which hides this property.
+    /// ReportConfiguration redeclares ReportTypeID over this property.
     /// </summary>
     [DisplayName("Type"), Required]
     public int ReportTypeID { get; set; }

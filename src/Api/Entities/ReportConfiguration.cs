@@ -6,8 +6,8 @@ namespace LanraTec.Data.Api.Entities {
   using LanraTec.Data.Attributes;
 
   /// <summary>
-  /// Adds the frequency settings. Its ReportTypeID hides the base property, so code that reads
-  /// through a Report reference gets the base value.
+  /// Adds the frequency settings. Its ReportTypeID redeclares the base property and stores
+  /// into it, so a read through a Report reference gets the same value.
   /// </summary>
   public class ReportConfiguration : Report {
     [DisplayName("Frequency"), Required, Unicode(false)]
@@ -17,6 +17,6 @@ namespace LanraTec.Data.Api.Entities {
     public int ReportFrequencyID { get; set; }
 
     [DisplayName("Type Id"), Required]
-    public int ReportTypeID { get; set; }
+    public new int ReportTypeID { get { return base.ReportTypeID; } set { base.ReportTypeID = value; } }
   }
 }

@@ -19,7 +19,7 @@ namespace LanraTec.Data.Api.Entities.ReferenceData
             : base("APIContext")
         {
             // This call only affects the context type named in its generic argument.
-            Database.SetInitializer<ApiContext>(null);
+            Database.SetInitializer<Model>(null);
         }
 
         public virtual DbSet<ACGCondition> ACGConditions { get; set; }
