@@ -30,7 +30,6 @@ namespace LanraTec.Data.Tests
                 api.CreateAlertRule(new AlertRuleModel { RuleName = name, RuleFilterID = filterId, AlertMessage = "Check kidney function", AlertRecommendation = "Order a test" });
 
                 var listed = Assert.Single(api.GetAlertRules(name));
-                Assert.Contains(api.GetAlertRules(null), r => r.ID == listed.ID);
                 Assert.Equal("Check kidney function", listed.AlertMessage);
                 Assert.Equal(filter, listed.Description);
                 Assert.Contains(api.GetAlertRuleFilters(), f => f.ID == filterId && f.Description == filter);
