@@ -453,7 +453,7 @@ namespace LanraTec.Data.Api
 
             try
             {
-                var unmapped = new List<ExtractAllergicReactionModel>();
+                var unmapped = new HashSet<ExtractAllergicReactionModel>();
                 foreach (ExtractAllergicReactionModel item in items)
                 {
                     // Both IDs are replaced only when both mappings exist. An item missing either
@@ -569,7 +569,7 @@ namespace LanraTec.Data.Api
 
             try
             {
-                var unmapped = new List<ExtractAppointmentDateModel>();
+                var unmapped = new HashSet<ExtractAppointmentDateModel>();
                 foreach (ExtractAppointmentDateModel item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -641,7 +641,7 @@ namespace LanraTec.Data.Api
 
             try
             {
-                var unmapped = new List<ExtractClinicalHistoryModel>();
+                var unmapped = new HashSet<ExtractClinicalHistoryModel>();
                 foreach (ExtractClinicalHistoryModel item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -714,7 +714,7 @@ namespace LanraTec.Data.Api
 
             try
             {
-                var unmapped = new List<ExtractConsultationModel>();
+                var unmapped = new HashSet<ExtractConsultationModel>();
                 foreach (ExtractConsultationModel item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))

@@ -57,7 +57,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractDocumentModel>();
+                var unmapped = new HashSet<ExtractDocumentModel>();
                 foreach (var item in items)
                 {
                     // A null CheckedByID needs no staff mapping; only the patient mapping is then
@@ -141,7 +141,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractImmunisationModel>();
+                var unmapped = new HashSet<ExtractImmunisationModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -208,7 +208,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractMBSBilledRecordModel>();
+                var unmapped = new HashSet<ExtractMBSBilledRecordModel>();
                 foreach (var item in items)
                 {
                     // A record whose visit ID is missing from the mapping is left out of the
@@ -267,7 +267,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractMedicationModel>();
+                var unmapped = new HashSet<ExtractMedicationModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -333,7 +333,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractObservationModel>();
+                var unmapped = new HashSet<ExtractObservationModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -401,7 +401,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractPatientVisitModel>();
+                var unmapped = new HashSet<ExtractPatientVisitModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))
@@ -522,7 +522,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractPathologyResultModel>();
+                var unmapped = new HashSet<ExtractPathologyResultModel>();
                 foreach (var item in items)
                 {
                     if (pathologyRequestIDMapping.ContainsKey(item.PathologyRequestID))
@@ -578,7 +578,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractPatientLifestyleModel>();
+                var unmapped = new HashSet<ExtractPatientLifestyleModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID))
@@ -637,7 +637,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractPathologyRequestModel>();
+                var unmapped = new HashSet<ExtractPathologyRequestModel>();
                 foreach (var item in items)
                 {
                     if (patientIDMapping.ContainsKey(item.PatientID) && staffIDMapping.ContainsKey(item.StaffID))

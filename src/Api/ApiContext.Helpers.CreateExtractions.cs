@@ -28,7 +28,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractPregnancyModel>();
+                var unmapped = new HashSet<ExtractPregnancyModel>();
                 foreach (var item in items)
                 {
                     // Remaps each item's PatientID in place from the extracted ID to the database
@@ -125,7 +125,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractPrescriptionModel>();
+                var unmapped = new HashSet<ExtractPrescriptionModel>();
                 foreach (var item in items)
                 {
                     // IDs are remapped only when both the patient and the staff member are found.
@@ -205,7 +205,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractVisitReasonModel>();
+                var unmapped = new HashSet<ExtractVisitReasonModel>();
                 foreach (var item in items)
                 {
                     // If only one of the two keys is found, both IDs stay as extracted.
@@ -278,7 +278,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractPapSmearModel>();
+                var unmapped = new HashSet<ExtractPapSmearModel>();
                 foreach (var item in items)
                 {
                     // Remapping requires both keys. A partial hit leaves both IDs unchanged.
@@ -353,7 +353,7 @@ namespace LanraTec.Data.Api
             SqlConnection connection = null;
             try
             {
-                var unmapped = new List<ExtractBirthModel>();
+                var unmapped = new HashSet<ExtractBirthModel>();
                 foreach (var item in items)
                 {
                     // The patient and pregnancy IDs are remapped together only when both are
